@@ -649,6 +649,14 @@ public class Game : MonoBehaviour
             }
         }
 
+        // After a loss, undoing the move that killed the explorer resumes play.
+        if (_turn == Turn.Lose && _explorer.Alive)
+        {
+            _run = true;
+            _gameMenuLayer.ShowBattleTime(_run);
+            ShowDPad();
+        }
+
         // Control returns to the player even when there is nothing to undo.
         _turn = Turn.Explorer;
     }

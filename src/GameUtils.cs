@@ -103,6 +103,14 @@ public class GameUtils
     }
 
     /// <summary>
+    /// The two largest units, e.g. 3725 gives "1 hour 2 minutes " and 65 gives "1 minute 5 seconds".
+    /// </summary>
+    public static string FormatTime(float time)
+    {
+        return FormatTime(time, 2);
+    }
+
+    /// <summary>
     /// Whole units, largest first, at most segment of them; empty units are skipped and fractions
     /// are truncated. 3725 with segment 2 gives "1 hour 2 minutes ", and with segment 3 gives "1
     /// hour 2 minutes 5 seconds".

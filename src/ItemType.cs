@@ -15,5 +15,6 @@ public enum ItemType
     StairWest = (1 << 5),
     Trap = (1 << 6),
     Key = (1 << 7),
-    GateTop = (1 << 8)
+    GateTop = (1 << 8),
+    BitFence = (1 << 9)
 }

@@ -1,0 +1,7 @@
+namespace BRIVETO.Logging
+{
+    public enum LogTag
+    {
+        Test,
+    }
+}
