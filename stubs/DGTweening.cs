@@ -11,7 +11,7 @@ namespace DG.Tweening
         internal float elapsed;
         internal bool playing;
         internal bool killed;
-        internal UnityEvent onComplete;
+        internal UnityEvent onComplete, onPlay;
 
         internal void Tick(float deltaTime)
         {
@@ -43,7 +43,9 @@ namespace DG.Tweening
 
         public static Tween Play(this Tween t)
         {
-            if (t != null && !t.killed) t.playing = true;
+            if (t == null || t.killed) return t;
+            t.playing = true;
+            t.onPlay?.Invoke();
             return t;
         }
     }
@@ -54,11 +56,12 @@ namespace DG.Tweening
         public bool isValid = true;
         public float duration = 1f;
         public UnityEvent onComplete = new UnityEvent();
+        public UnityEvent onPlay = new UnityEvent();
         public Tween tween;
 
         public void CreateTween()
         {
-            tween = new Tween { duration = duration, onComplete = onComplete };
+            tween = new Tween { duration = duration, onComplete = onComplete, onPlay = onPlay };
         }
 
         void Update()

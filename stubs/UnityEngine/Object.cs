@@ -141,6 +141,7 @@ namespace UnityEngine
         }
 
         public Component GetComponent(Type type) => _components.FirstOrDefault(type.IsInstanceOfType);
+        public T[] GetComponents<T>() => _components.OfType<T>().ToArray();
         public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
@@ -182,6 +183,7 @@ namespace UnityEngine
         public Component GetComponent(Type type) => _gameObject.GetComponent(type);
         public T GetComponentInChildren<T>(bool includeInactive = false) => _gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => _gameObject.GetComponentsInChildren<T>(includeInactive);
+        public T[] GetComponents<T>() => _gameObject.GetComponents<T>();
         public void SendMessage(string methodName, object value = null) => _gameObject.SendMessage(methodName, value);
     }
 
