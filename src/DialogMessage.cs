@@ -55,7 +55,12 @@ public class DialogMessage : Dialog
 
     private void OnOkClick()
     {
-        _callback?.Invoke();
+        OnOk();
         CloseDialog();
+    }
+
+    protected virtual void OnOk()
+    {
+        _callback?.Invoke();
     }
 }
