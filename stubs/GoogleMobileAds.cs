@@ -43,13 +43,11 @@ namespace GoogleMobileAds.Api
         public RewardedAd(string adUnitId) { _adUnitId = adUnitId; }
 
         public event EventHandler<EventArgs> OnUserEarnedReward;
-        public event EventHandler<EventArgs> OnAdClosed;
 
         public void Show()
         {
-            Debug.Log("Ad: rewarded " + _adUnitId + " (not shown) rewarded and closed");
+            Debug.Log("Ad: rewarded " + _adUnitId + " (not shown) rewarded");
             OnUserEarnedReward?.Invoke(this, EventArgs.Empty);
-            OnAdClosed?.Invoke(this, EventArgs.Empty);
         }
     }
 }
