@@ -60,22 +60,25 @@ namespace Host
             var rest = string.Join(" ", args.Skip(1));
             try
             {
-                switch (args[0])
+                Engine.Invoke(() =>
                 {
-                    case "click": Click(rest); break;
-                    case "key": Input.PressKey(Key(args[1])); break;
-                    case "swipe": Swipe(args[1]); break;
-                    case "tap": Input.SetPointer(new Vector3(400, 300), true); Input.SetPointer(new Vector3(400, 300), false); break;
-                    case "slide": Find<Slider>(args[1]).value = float.Parse(args[2], CultureInfo.InvariantCulture); break;
-                    case "toggle": Find<Toggle>(args[1]).isOn = args[2] == "on"; break;
-                    case "drag": Drag(args[1], float.Parse(args[2], CultureInfo.InvariantCulture), float.Parse(args[3], CultureInfo.InvariantCulture)); break;
-                    case "inspect": Inspect(args[1], args[2]); break;
-                    case "set": SetField(args[1], args[2], args[3]); break;
-                    case "wait": _waitUntil = Time.time + float.Parse(args[1], CultureInfo.InvariantCulture); break;
-                    case "look": Console.Write(Look()); break;
-                    case "quit": _quit = true; break;
-                    default: throw new InvalidOperationException("unknown command");
-                }
+                    switch (args[0])
+                    {
+                        case "click": Click(rest); break;
+                        case "key": Input.PressKey(Key(args[1])); break;
+                        case "swipe": Swipe(args[1]); break;
+                        case "tap": Input.SetPointer(new Vector3(400, 300), true); Input.SetPointer(new Vector3(400, 300), false); break;
+                        case "slide": Find<Slider>(args[1]).value = float.Parse(args[2], CultureInfo.InvariantCulture); break;
+                        case "toggle": Find<Toggle>(args[1]).isOn = args[2] == "on"; break;
+                        case "drag": Drag(args[1], float.Parse(args[2], CultureInfo.InvariantCulture), float.Parse(args[3], CultureInfo.InvariantCulture)); break;
+                        case "inspect": Inspect(args[1], args[2]); break;
+                        case "set": SetField(args[1], args[2], args[3]); break;
+                        case "wait": _waitUntil = Time.time + float.Parse(args[1], CultureInfo.InvariantCulture); break;
+                        case "look": Console.Write(Look()); break;
+                        case "quit": _quit = true; break;
+                        default: throw new InvalidOperationException("unknown command");
+                    }
+                });
             }
             catch (Exception e) when (e is InvalidOperationException || e is IndexOutOfRangeException || e is FormatException || e is ArgumentException)
             {

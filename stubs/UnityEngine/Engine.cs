@@ -45,6 +45,15 @@ namespace UnityEngine
             if (frame.Exception != null) Report(frame.Exception.InnerException);
         }
 
+        /// <summary>Runs an input handler at once as a main-thread task, as a frame would, so the continuations it makes come back to the main thread.</summary>
+        public static void Invoke(System.Action action)
+        {
+            _scheduler.Thread = Environment.CurrentManagedThreadId;
+            var task = new Task(action);
+            task.RunSynchronously(_scheduler);
+            if (task.Exception != null) System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(task.Exception.InnerException).Throw();
+        }
+
         /// <summary>Builds a scene or hierarchy: Awake/OnEnable wait until build (and any outer Build) returns.</summary>
         public static void Build(System.Action build)
         {
