@@ -166,6 +166,7 @@ namespace Host
                 "_snake", Go("Snake", gmt).transform, "_txtHelpCount", Text("HelpCount", gmt), "_txtTime", Text("Time", gmt));
             Set(gameMenu, "_btnWorldMap", Button("WorldMap", gmt, gameMenu.OnWorldMapClick), "_btnHelp", Button("Help", gmt, gameMenu.OnHelpClick),
                 "_btnVideo", Button("Video", gmt, gameMenu.OnVideoClick));
+            gmt.Find("HelpCount").SetParent(gmt.Find("Help"), false); // the count shows on its button, and hides with it
             Button("Undo", gmt, gameMenu.OnUndoMoveClick);
             Button("Reset", gmt, gameMenu.OnResetMazeClick);
             Button("Options", gmt, gameMenu.OnOptionsClick);
@@ -247,17 +248,22 @@ namespace Host
                     Set(d, "_counting", 2f, "_btnClose", Add<TMProButton>(close.gameObject, "_btn", close, "_text", label,
                         "_color", label.gameObject.AddComponent<TMProUGUIColor>(), "_mask", Go("Mask", t).AddComponent<Image>()));
                 }),
-                "_dialogOptionsRef", DialogPrefab<DialogOptions>("DialogOptions", (go, t, d) =>
+                "_dialogOptionsRef", Prefab("DialogOptions", () =>
                 {
+                    // The speed slider's SliderStep is made (so starts) first: the dialog's Start sets the slider to a whole step.
+                    var go = new GameObject("DialogOptions");
+                    var t = go.transform;
+                    var speed = Go("Speed", t).AddComponent<Slider>();
+                    speed.maxValue = 3;
+                    var step = Add<SliderStep>(speed.gameObject, "_segment", 3);
+                    var d = go.AddComponent<DialogOptions>();
+                    step.AddListener(d.OnSpeedChanged);
                     Slider Volume(string name, UnityAction<float> changed)
                     {
                         var s = Go(name, t).AddComponent<Slider>();
                         s.onValueChanged.AddListener(changed);
                         return s;
                     }
-                    var speed = Go("Speed", t).AddComponent<Slider>();
-                    speed.maxValue = 3;
-                    Add<SliderStep>(speed.gameObject, "_segment", 3).AddListener(d.OnSpeedChanged);
                     var dpad = Go("DPad", t).AddComponent<Toggle>();
                     dpad.onValueChanged.AddListener(d.OnDPadToggle);
                     Set(d, "_sliSfx", Volume("Sound", d.OnSoundFxChanged), "_sliBgm", Volume("Music", d.OnMusicChanged),
@@ -266,6 +272,7 @@ namespace Host
                     Button("Donate", t, d.OnDonateClick, "DONATE");
                     Button("Link", t, d.OnLinkClick, "LINK ACCOUNT");
                     Button("Done", t, d.OnDoneClick, "DONE");
+                    return go;
                 }),
                 "_dialogResultClassicRef", DialogPrefab<DialogResultClassic>("DialogResultClassic", (go, t, d) =>
                 {
