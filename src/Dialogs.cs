@@ -58,10 +58,7 @@ public class Dialogs : MonoBehaviour {
         
         // The banner is shown once each time dialogs open, at the position requested by the
         // topmost (last) child. Users who have purchased get no banner.
-        if (!showAd && transform.childCount > 0) {
-            if (Data.Instance != null && Data.Instance.Purchased) {
-				return;
-			}
+        if (!showAd && transform.childCount > 0 && (Data.Instance == null || !Data.Instance.Purchased)) {
             Transform child = transform.GetChild(transform.childCount - 1);
             Dialog dialog = child.GetComponent<Dialog>();
 

@@ -373,7 +373,7 @@ namespace BRIVETO.Sound
                 float volume = _source_BGM.volume;
                 // t grows each frame while the start point moves, so most of the change happens
                 // early.
-                volume = Mathf.Lerp(volume, toVolume * _bgm_Volume, t);
+                volume = Mathf.Lerp(volume, toVolume, t);
                 _source_BGM.volume = volume;
                 elapsed += Time.deltaTime;
                 yield return null; // 進到下一個動畫 frame
