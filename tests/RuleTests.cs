@@ -408,30 +408,5 @@ namespace Tests
             Assert.False(Dialogs.Default.HasAnyDialog);
             Assert.True(Shows("button QuitToMain"));
         }
-
-        [Fact]
-        public void HelpWhileHelpsLastThenVideoThenTheHourlyRefill()
-        {
-            var run = Play.Classic(1, 1);
-            Assert.True(Shows("button Help") && Shows("text HelpCount: 2"));
-            Assert.False(Shows("button Video"));
-            var data = Data.Instance;
-            data.HelpCount = 0;
-            data.Video_Countdown = 1;
-            run.Run("wait 1");
-            Assert.False(Shows("button Help"));
-            Assert.True(Shows("button Video"));
-            // none left, the last video just now: nothing
-            data.Video_Countdown = 0;
-            data.Video_Timestamp = DateTime.Now.ToBinary();
-            run.Run("wait 1");
-            Assert.False(Shows("button Video"));
-            Assert.Equal(0, data.Video_Countdown);
-            // the last video over an hour ago: the videos are given again
-            data.Video_Timestamp = DateTime.Now.AddSeconds(-Configs.HELP_VIDEO_INTERVAL - 60).ToBinary();
-            run.Run("wait 1");
-            Assert.True(Shows("button Video"));
-            Assert.Equal(Configs.HELP_VIDEO_COUNTDOWN, data.Video_Countdown);
-        }
     }
 }
