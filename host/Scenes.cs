@@ -163,10 +163,11 @@ namespace Host
             var gm = Go("GameMenuLayer", ct, false);
             var gmt = gm.transform;
             var gameMenu = Add<GameMenuLayer>(gm, "_txtScore", Text("Score", gmt), "_score", Go("ScoreIcon", gmt).transform,
-                "_snake", Go("Snake", gmt).transform, "_txtHelpCount", Text("HelpCount", gmt), "_txtTime", Text("Time", gmt));
-            Set(gameMenu, "_btnWorldMap", Button("WorldMap", gmt, gameMenu.OnWorldMapClick), "_btnHelp", Button("Help", gmt, gameMenu.OnHelpClick),
-                "_btnVideo", Button("Video", gmt, gameMenu.OnVideoClick));
-            gmt.Find("HelpCount").SetParent(gmt.Find("Help"), false); // the count shows on its button, and hides with it
+                "_snake", Go("Snake", gmt).transform, "_txtTime", Text("Time", gmt));
+            var help = Button("Help", gmt, gameMenu.OnHelpClick);
+            // The count shows on its button, and hides with it.
+            Set(gameMenu, "_btnWorldMap", Button("WorldMap", gmt, gameMenu.OnWorldMapClick), "_btnHelp", help,
+                "_btnVideo", Button("Video", gmt, gameMenu.OnVideoClick), "_txtHelpCount", Text("HelpCount", help.transform));
             Button("Undo", gmt, gameMenu.OnUndoMoveClick);
             Button("Reset", gmt, gameMenu.OnResetMazeClick);
             Button("Options", gmt, gameMenu.OnOptionsClick);
