@@ -37,7 +37,6 @@ namespace DG.Tweening
         {
             if (t == null || t.killed) return;
             t.killed = true;
-            if (complete && t.playing) t.onComplete?.Invoke();
             t.playing = false;
         }
 

@@ -21,7 +21,7 @@ namespace UnityEngine
         internal static int _prefabDepth;
         static readonly List<MonoBehaviour> _pendingWake = new List<MonoBehaviour>();
         static readonly List<Object> _toDestroy = new List<Object>();
-        static readonly Dictionary<(Type, string, bool), MethodInfo> _methods = new Dictionary<(Type, string, bool), MethodInfo>();
+        static readonly Dictionary<(Type, string), MethodInfo> _methods = new Dictionary<(Type, string), MethodInfo>();
         static int _buildDepth, _pendingScene = -1;
         static MainThread _scheduler = new MainThread();
 
@@ -251,20 +251,20 @@ namespace UnityEngine
 
         // ---- reflection ----
 
-        /// <summary>An instance method of any access level, declared on the type or a base (most derived first).</summary>
-        internal static MethodInfo FindMethod(Type type, string name, bool oneArg)
+        /// <summary>A parameterless instance method of any access level, declared on the type or a base (most derived first).</summary>
+        internal static MethodInfo FindMethod(Type type, string name)
         {
-            var key = (type, name, oneArg);
+            var key = (type, name);
             if (_methods.TryGetValue(key, out var m)) return m;
             for (var t = type; m == null && t != null && t != typeof(Component); t = t.BaseType)
                 m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                    .FirstOrDefault(x => x.Name == name && x.GetParameters().Length == (oneArg ? 1 : 0));
+                    .FirstOrDefault(x => x.Name == name && x.GetParameters().Length == 0);
             return _methods[key] = m;
         }
 
         static void Call(MonoBehaviour mb, string name)
         {
-            var m = FindMethod(mb.GetType(), name, false);
+            var m = FindMethod(mb.GetType(), name);
             if (m != null) Run(() => m.Invoke(mb, BindingFlags.DoNotWrapExceptions, null, null, null));
         }
 

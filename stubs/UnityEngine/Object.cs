@@ -27,15 +27,13 @@ namespace UnityEngine
         public override int GetHashCode() => base.GetHashCode();
         public override string ToString() => $"{name} ({GetType().Name})";
 
-        public static T Instantiate<T>(T original) where T : Object => Instantiate(original, null, false);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => Instantiate(original, parent, false);
+        public static GameObject Instantiate(GameObject original) => Instantiate(original, null, false);
 
-        /// <summary>Copies a prefab (GameObject.Prefab) by re-running its builder; a component gives the copy's matching component.</summary>
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
+        /// <summary>Copies a prefab (GameObject.Prefab) by re-running its builder.</summary>
+        public static GameObject Instantiate(GameObject prefab, Transform parent, bool worldPositionStays)
         {
-            GameObject prefab = original as GameObject ?? (original as Component)?.gameObject;
             if (prefab?._builder == null)
-                throw new NotSupportedException("Instantiate needs a prefab made by GameObject.Prefab: " + original);
+                throw new NotSupportedException("Instantiate needs a prefab made by GameObject.Prefab: " + prefab);
             GameObject copy = null;
             Engine.Build(() =>
             {
@@ -43,26 +41,21 @@ namespace UnityEngine
                 copy.name = prefab.name + "(Clone)";
                 if (parent != null) copy.transform.SetParent(parent, worldPositionStays);
             });
-            return original is GameObject ? copy as T : copy.GetComponent(original.GetType()) as T;
+            return copy;
         }
 
         /// <summary>Deferred to the end of the frame.</summary>
         public static void Destroy(Object obj) => Engine.Destroy(obj);
 
-        public static void DontDestroyOnLoad(Object target)
-        {
-            GameObject go = target as GameObject ?? (target as Component)?.gameObject;
-            if (go != null) go.transform.root.gameObject._keep = true;
-        }
+        public static void DontDestroyOnLoad(GameObject target) => target.transform.root.gameObject._keep = true;
 
-        /// <summary>Components (or GameObjects) of live, active scene objects.</summary>
+        /// <summary>Components of live, active scene objects.</summary>
         public static T[] FindObjectsOfType<T>() where T : Object
         {
             var found = new List<T>();
             foreach (var go in Engine.Objects)
             {
                 if (go._destroyed || !go.activeInHierarchy) continue;
-                if (go is T g) found.Add(g);
                 found.AddRange(go._components.OfType<T>());
             }
             return found.ToArray();
@@ -76,16 +69,13 @@ namespace UnityEngine
         internal bool _keep, _activeSelf = true;
         internal Func<GameObject> _builder;
 
-        public GameObject() : this("New Game Object") { }
-
-        public GameObject(string name, params Type[] components)
+        public GameObject(string name)
         {
             this.name = name;
             _inScene = Engine._prefabDepth == 0;
             transform = new Transform { _gameObject = this };
             _components.Add(transform);
             if (_inScene) Engine.Objects.Add(this);
-            foreach (var t in components) AddComponent(t);
         }
 
         /// <summary>Host: a prefab kept out of the scene; Instantiate re-runs build to make each copy.</summary>
@@ -142,32 +132,32 @@ namespace UnityEngine
 
         public Component GetComponent(Type type) => _components.FirstOrDefault(type.IsInstanceOfType);
         public T[] GetComponents<T>() => _components.OfType<T>().ToArray();
-        public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
+        public T GetComponentInChildren<T>() => GetComponentsInChildren<T>().FirstOrDefault();
 
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
+        public T[] GetComponentsInChildren<T>()
         {
             var found = new List<T>();
-            Collect(found, includeInactive);
+            Collect(found);
             return found.ToArray();
         }
 
-        void Collect<T>(List<T> found, bool includeInactive)
+        void Collect<T>(List<T> found)
         {
-            if (!includeInactive && !activeInHierarchy) return;
+            if (!activeInHierarchy) return;
             found.AddRange(_components.OfType<T>());
-            foreach (var child in transform._children) child.gameObject.Collect(found, includeInactive);
+            foreach (var child in transform._children) child.gameObject.Collect(found);
         }
 
         /// <summary>Calls every component's method of that name (any access level).</summary>
-        public void SendMessage(string methodName, object value = null)
+        public void SendMessage(string methodName)
         {
             bool received = false;
             foreach (var c in _components.ToArray())
             {
-                var m = Engine.FindMethod(c.GetType(), methodName, value != null);
+                var m = Engine.FindMethod(c.GetType(), methodName);
                 if (m == null) continue;
                 received = true;
-                m.Invoke(c, System.Reflection.BindingFlags.DoNotWrapExceptions, null, value != null ? new[] { value } : null, null);
+                m.Invoke(c, System.Reflection.BindingFlags.DoNotWrapExceptions, null, null, null);
             }
             if (!received) Debug.LogError($"SendMessage {methodName} has no receiver! ({name})");
         }
@@ -180,22 +170,19 @@ namespace UnityEngine
         public Transform transform => _gameObject.transform;
         public override string name { get => _gameObject.name; set => _gameObject.name = value; }
         public T GetComponent<T>() => _gameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => _gameObject.GetComponent(type);
-        public T GetComponentInChildren<T>(bool includeInactive = false) => _gameObject.GetComponentInChildren<T>(includeInactive);
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => _gameObject.GetComponentsInChildren<T>(includeInactive);
+        public T GetComponentInChildren<T>() => _gameObject.GetComponentInChildren<T>();
         public T[] GetComponents<T>() => _gameObject.GetComponents<T>();
-        public void SendMessage(string methodName, object value = null) => _gameObject.SendMessage(methodName, value);
     }
 
     /// <summary>Parent and children; world position = parent's world position + localPosition (no rotation or scale).</summary>
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Transform _parent;
         internal readonly List<Transform> _children = new List<Transform>();
 
         public Vector3 localPosition { get; set; }
         public Vector3 localScale { get; set; } = Vector3.one;
-        public Quaternion rotation { get; set; } = Quaternion.identity;
+        public Quaternion rotation { get; set; }
 
         public Vector3 position
         {
@@ -203,13 +190,9 @@ namespace UnityEngine
             set => localPosition = _parent == null ? value : value - _parent.position;
         }
 
-        public Transform parent { get => _parent; set => SetParent(value, true); }
         public Transform root => _parent == null ? this : _parent.root;
         public int childCount => _children.Count;
         public Transform GetChild(int index) => _children[index];
-        public IEnumerator GetEnumerator() => _children.ToList().GetEnumerator();
-
-        public void SetParent(Transform parent) => SetParent(parent, true);
 
         public void SetParent(Transform parent, bool worldPositionStays)
         {
@@ -220,15 +203,6 @@ namespace UnityEngine
             parent?._children.Add(this);
             if (worldPositionStays) position = world;
             if (was != gameObject.activeInHierarchy) Engine.ActiveChanged(gameObject, !was);
-        }
-
-        /// <summary>A child by name; "a/b" goes down a path.</summary>
-        public Transform Find(string path)
-        {
-            Transform t = this;
-            foreach (var part in path.Split('/'))
-                if ((t = t._children.FirstOrDefault(c => c.name == part)) == null) return null;
-            return t;
         }
 
         internal void CopyFrom(Transform t)
@@ -290,9 +264,7 @@ namespace UnityEngine
         public static T CreateInstance<T>() where T : ScriptableObject => Activator.CreateInstance<T>();
     }
 
-    public class YieldInstruction { }
-
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal MonoBehaviour Owner;
         internal int Gen, Frame;
@@ -303,11 +275,11 @@ namespace UnityEngine
         internal bool Alive => !Done && Gen == Owner._gen && !Owner._destroyed;
     }
 
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal readonly float Seconds;
         public WaitForSeconds(float seconds) { Seconds = seconds; }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
+    public sealed class WaitForEndOfFrame { }
 }

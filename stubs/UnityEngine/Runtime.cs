@@ -4,7 +4,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Text;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -15,7 +14,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Console.WriteLine(message);
-        public static void LogWarning(object message) => Console.WriteLine("Warning: " + message);
         public static void LogError(object message) => Console.WriteLine("Error: " + message);
     }
 
@@ -31,8 +29,7 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0, Return = 13, Escape = 27, Space = 32,
-        UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, RightShift = 303, LeftShift = 304
+        UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, RightShift = 303
     }
 
     /// <summary>Fed by the host; what is fed applies from the next frame.</summary>
@@ -52,7 +49,6 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key) => _down.Contains(key);
         public static bool GetMouseButtonDown(int button) => button == 0 && _pressed;
         public static bool GetMouseButtonUp(int button) => button == 0 && _released;
-        public static bool GetMouseButton(int button) => button == 0 && _held;
 
         internal static void NextFrame()
         {
@@ -127,7 +123,6 @@ namespace UnityEngine
 
     public class TextAsset : Object
     {
-        public TextAsset() : this("") { }
         public TextAsset(string text) { this.text = text; }
         public string text { get; }
         public byte[] bytes => Encoding.UTF8.GetBytes(text);
@@ -204,8 +199,6 @@ namespace UnityEngine
         public void SetInteger(string name, int value) => _params[name] = value;
         public void SetFloat(string name, float value) => _params[name] = value;
         public void SetBool(string name, bool value) => _params[name] = value;
-        public int GetInteger(string name) => _params.TryGetValue(name, out var v) && v is int i ? i : 0;
-        public float GetFloat(string name) => _params.TryGetValue(name, out var v) && v is float f ? f : 0;
         public bool GetBool(string name) => _params.TryGetValue(name, out var v) && v is bool b && b;
     }
 
@@ -237,7 +230,7 @@ namespace UnityEngine.SceneManagement
         public int buildIndex { get; internal set; }
     }
 
-    public enum LoadSceneMode { Single, Additive }
+    public enum LoadSceneMode { Single }
 
     public static class SceneManager
     {

@@ -16,12 +16,11 @@ namespace UnityEngine.SocialPlatforms
     {
         public string id { get; private set; } = "";
         public string userName { get; private set; } = "";
-        public bool authenticated { get; private set; }
 
         public void Authenticate(Action<bool> callback)
         {
             string account = Environment.GetEnvironmentVariable("GAME_ACCOUNT_ID");
-            authenticated = !string.IsNullOrEmpty(account);
+            bool authenticated = !string.IsNullOrEmpty(account);
             id = authenticated ? account : "";
             userName = authenticated ? Environment.GetEnvironmentVariable("GAME_ACCOUNT_NAME") ?? "" : "";
             Debug.Log(authenticated ? "Signed in as " + id : "Sign-in failed: no account named");

@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
-using UnityEngine.EventSystems;
 
 namespace UnityEngine.Events
 {
@@ -16,8 +15,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction> _calls = new List<UnityAction>();
         public void AddListener(UnityAction call) => _calls.Add(call);
-        public void RemoveListener(UnityAction call) => _calls.Remove(call);
-        public void RemoveAllListeners() => _calls.Clear();
         public void Invoke() { foreach (var c in _calls.ToArray()) c(); }
     }
 
@@ -26,23 +23,16 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction<T0>> _calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) => _calls.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => _calls.Remove(call);
-        public void RemoveAllListeners() => _calls.Clear();
         public void Invoke(T0 arg0) { foreach (var c in _calls.ToArray()) c(arg0); }
     }
 }
 
 namespace UnityEngine.UI
 {
-    public class Selectable : MonoBehaviour
+    public class Button : MonoBehaviour
     {
         public bool interactable { get; set; } = true;
-    }
-
-    public class Button : Selectable
-    {
-        public class ButtonClickedEvent : UnityEvent { }
-        public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+        public UnityEvent onClick { get; } = new UnityEvent();
     }
 
     public class Image : MonoBehaviour
@@ -52,15 +42,13 @@ namespace UnityEngine.UI
         public float fillAmount { get; set; } = 1;
     }
 
-    /// <summary>Setting value clamps it (rounds with wholeNumbers) and raises onValueChanged when it changes.</summary>
-    public class Slider : Selectable
+    /// <summary>Setting value clamps it and raises onValueChanged when it changes.</summary>
+    public class Slider : MonoBehaviour
     {
-        public class SliderEvent : UnityEvent<float> { }
         float _value;
         public float minValue { get; set; }
         public float maxValue { get; set; } = 1;
-        public bool wholeNumbers { get; set; }
-        public SliderEvent onValueChanged { get; set; } = new SliderEvent();
+        public UnityEvent<float> onValueChanged { get; } = new UnityEvent<float>();
 
         public float value
         {
@@ -68,7 +56,6 @@ namespace UnityEngine.UI
             set
             {
                 float v = Mathf.Clamp(value, minValue, maxValue);
-                if (wholeNumbers) v = Mathf.Round(v);
                 if (v == _value) return;
                 _value = v;
                 onValueChanged.Invoke(v);
@@ -76,11 +63,10 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Toggle : Selectable
+    public class Toggle : MonoBehaviour
     {
-        public class ToggleEvent : UnityEvent<bool> { }
         bool _isOn;
-        public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
+        public UnityEvent<bool> onValueChanged { get; } = new UnityEvent<bool>();
 
         public bool isOn
         {
@@ -97,15 +83,13 @@ namespace UnityEngine.UI
 
 namespace UnityEngine.EventSystems
 {
-    public interface IEventSystemHandler { }
-    public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
-    public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
-    public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
+    public interface IBeginDragHandler { void OnBeginDrag(PointerEventData eventData); }
+    public interface IDragHandler { void OnDrag(PointerEventData eventData); }
+    public interface IEndDragHandler { void OnEndDrag(PointerEventData eventData); }
 
     public class PointerEventData
     {
         public Vector2 position { get; set; }
-        public Vector2 delta { get; set; }
         public GameObject pointerEnter { get; set; }
         public Camera pressEventCamera { get; set; }
     }
