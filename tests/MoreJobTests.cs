@@ -13,7 +13,6 @@ namespace Tests
 {
     public class MoreJobTests
     {
-        static bool Shows(string line) => Play.Look.Split('\n').Contains(line);
 
         static bool Banner => Play.Get<BannerView>(Admob.Instance, "_banner")?.Visible == true;
 
@@ -34,18 +33,18 @@ namespace Tests
         public void GameBarUndoesResetsHelpsPlaysVideoAndQuits()
         {
             var run = Play.Classic();
-            Assert.True(Shows("button WorldMap (locked)") && Shows("text Score: 0"));
+            Assert.True(Play.Shows("button WorldMap (locked)") && Play.Shows("text Score: 0"));
             Assert.Matches("text Time: 00:0[1-9]", Play.Look);
             run.Moves("right");
             run.Run("click Undo", "wait 0.5");
-            Assert.True(Shows("explorer row 1 col 1") && Shows("mummy white row 6 col 6"));
+            Assert.True(Play.Shows("explorer row 1 col 1") && Play.Shows("mummy white row 6 col 6"));
             run.Moves("right");
             run.Run("click Reset", "wait 6", "click Options");
-            Assert.True(Shows("explorer row 1 col 1") && Game.Instance.Turn == Turn.Explorer && Shows("button Done [DONE]"));
+            Assert.True(Play.Shows("explorer row 1 col 1") && Game.Instance.Turn == Turn.Explorer && Play.Shows("button Done [DONE]"));
 
             run.Run("click Done", "click Help", "wait 20");
-            Assert.True(Data.Instance.HelpCount == 1 && Shows("button Help [1]"));
-            Assert.True(Shows("text Content: Let try by yourself!") && Shows("explorer row 1 col 7"));
+            Assert.True(Data.Instance.HelpCount == 1 && Play.Shows("button Help [1]"));
+            Assert.True(Play.Shows("text Content: Let try by yourself!") && Play.Shows("explorer row 1 col 7"));
             run.Run("click OK", "wait 6");
 
             Data.Instance.HelpCount = 0;
@@ -57,15 +56,15 @@ namespace Tests
             Assert.DoesNotContain("text HelpCount", Play.Look);
             Data.Instance.Video_Timestamp = DateTime.Now.AddSeconds(-Configs.HELP_VIDEO_INTERVAL - 60).ToBinary();
             run.Run("wait 1.1");
-            Assert.True(Shows("button Video") && Data.Instance.Video_Countdown == Configs.HELP_VIDEO_COUNTDOWN);
+            Assert.True(Play.Shows("button Video") && Data.Instance.Video_Countdown == Configs.HELP_VIDEO_COUNTDOWN);
             run.Run("click Video", "wait 20");
             Assert.Equal(Configs.HELP_VIDEO_COUNTDOWN - 1, Data.Instance.Video_Countdown);
-            Assert.True(Shows("text Content: Let try by yourself!") && Shows("explorer row 1 col 7"));
+            Assert.True(Play.Shows("text Content: Let try by yourself!") && Play.Shows("explorer row 1 col 7"));
 
             run.Run("click OK", "wait 6", "click QuitToMain", "wait 0.5");
-            Assert.True(Shows("button Yes (locked)"));
+            Assert.True(Play.Shows("button Yes (locked)"));
             run.Run("wait 2", "click Yes", "wait 1");
-            Assert.True(Shows("button Menu0 [CLASSIC MODE]"));
+            Assert.True(Play.Shows("button Menu0 [CLASSIC MODE]"));
             Assert.Empty(Engine.Exceptions);
         }
 
@@ -74,37 +73,37 @@ namespace Tests
         {
             var run = Menu();
             run.Run("click ADVENTURE", "wait 0.5");
-            Assert.True(Shows("text Content: Adventure will unlock after Classic Pyramid 2 was finished"));
+            Assert.True(Play.Shows("text Content: Adventure will unlock after Classic Pyramid 2 was finished"));
             run.Run("wait 2", "click OK");
             Data.Instance.Classic_Chapter = 3;
             run.Run("click ADVENTURE", "wait 0.5");
-            Assert.True(Shows("button Chapter15"));
+            Assert.True(Play.Shows("button Chapter15"));
             Data.Instance.SetAdventure_Score(4, 14);
             run.Run("click Chapter4", "wait 6");
-            Assert.True(Shows("text Mode: Adventure") && Shows("text Chamber: Chamber 14") && Shows("button WorldMap"));
+            Assert.True(Play.Shows("text Mode: Adventure") && Play.Shows("text Chamber: Chamber 14") && Play.Shows("button WorldMap"));
 
             // Chapter 4 is dark: the overlay stays and its hole follows the explorer.
             var hole = Play.Get<Transform>(UnityEngine.Object.FindObjectsOfType<FullDark>().Single(), "_view");
             run.Moves("up", "up");
             var at = Game.Instance.Explorer.transform.position;
-            Assert.True(Shows("explorer row 3 col 4") && hole.position.x == at.x && hole.position.y == at.y);
+            Assert.True(Play.Shows("explorer row 3 col 4") && hole.position.x == at.x && hole.position.y == at.y);
             run.Moves("right", "right");
             run.Run("wait 2");
             Assert.Contains("text Time: Time: ", Play.Look);
             Assert.Contains("text TotalTime: Total Time: ", Play.Look);
-            Assert.True(Shows("button Next [NEXT]") && Shows("button Return [RETURN]") && !Shows("button Claim [CLAIM]"));
+            Assert.True(Play.Shows("button Next [NEXT]") && Play.Shows("button Return [RETURN]") && !Play.Shows("button Claim [CLAIM]"));
 
             run.Run("click Next", "wait 6");
-            Assert.True(Shows("text Chamber: Chamber 15"));
+            Assert.True(Play.Shows("text Chamber: Chamber 15"));
             run.Moves("right", "up", "up", "up", "up", "up", "left");
             run.Run("wait 2");
-            Assert.True(Shows("button Claim [CLAIM]") && !Shows("button Next [NEXT]"));
+            Assert.True(Play.Shows("button Claim [CLAIM]") && !Play.Shows("button Next [NEXT]"));
             Assert.Equal(16, Data.Instance.Adventure_Scores[4]);
             run.Run("click Claim", "wait 0.5");
-            Assert.True(Shows("image Treasure: obelisk"));
+            Assert.True(Play.Shows("image Treasure: obelisk"));
             Assert.Contains("Pick the next one on the map.", Play.Look);
             run.Run("click Close", "wait 0.5");
-            Assert.True(Shows("image Treasure4: obelisk") && Shows("button Chapter1"));
+            Assert.True(Play.Shows("image Treasure4: obelisk") && Play.Shows("button Chapter1"));
             Assert.Empty(Engine.Exceptions);
         }
 
@@ -113,11 +112,11 @@ namespace Tests
         {
             var run = Play.Classic(2, 3);
             run.Run("click Options", "wait 0.5");
-            Assert.True(Shows("slider Speed: 1") && Shows("slider Sound: 0.5") && Shows("toggle DPad: off"));
+            Assert.True(Play.Shows("slider Speed: 1") && Play.Shows("slider Sound: 0.5") && Play.Shows("toggle DPad: off"));
             run.Run("slide Sound 0.8", "slide Music 0.3", "slide Speed 2.4", "toggle DPad on");
             Assert.Equal(0.8f, PlayerPrefs.GetFloat("key_sfx_volume"));
             Assert.Equal(0.3f, PlayerPrefs.GetFloat("key_bgm_volume"));
-            Assert.True(Shows("slider Speed: 2") && PlayerPrefs.GetInt("key_speed") == (int)Speed.Fast);
+            Assert.True(Play.Shows("slider Speed: 2") && PlayerPrefs.GetInt("key_speed") == (int)Speed.Fast);
             Assert.Equal(Define.SPEED_FAST, Game.Instance.Explorer.Movement.Speed);
             Assert.Equal(1, PlayerPrefs.GetInt("key_dpad"));
 
@@ -130,16 +129,16 @@ namespace Tests
             Assert.False(Dialogs.Default.HasAnyDialog);
 
             run.Run("click Options", "click Donate", "click Buy", "wait 0.2");
-            Assert.True(Shows("text Content: The purchase was not completed.") && !Data.Instance.Purchased);
+            Assert.True(Play.Shows("text Content: The purchase was not completed.") && !Data.Instance.Purchased);
             Store.TestApprove = id => id == "donate";
             run.Run("click OK", "click Buy", "wait 0.2");
             Assert.True(Data.Instance.Purchased && PlayerPrefs.GetString("key_user").Contains("\"pur\":true"));
 
             run.Run("click OK", "click Options", "click ResetClassic", "wait 0.5");
-            Assert.True(Shows("button Yes (locked)"));
+            Assert.True(Play.Shows("button Yes (locked)"));
             run.Run("wait 4", "click Yes", "wait 1");
             Assert.True(Data.Instance.Classic_Chapter == 1 && Data.Instance.Classic_Stage == 1);
-            Assert.True(Shows("button Menu0 [CLASSIC MODE]"));
+            Assert.True(Play.Shows("button Menu0 [CLASSIC MODE]"));
             Assert.Empty(Engine.Exceptions);
         }
 
@@ -150,21 +149,21 @@ namespace Tests
             Data.Instance.Classic_Stage = 2;
             Game.Instance.UpdateData();
             run.Run("click CLASSIC MODE", "wait 5");
-            Assert.True(Shows("text Title: BEWARE!") && Shows("button OK (locked)"));
+            Assert.True(Play.Shows("text Title: BEWARE!") && Play.Shows("button OK (locked)"));
             Assert.Contains("text OKLabel: OK (", Play.Look);
-            Assert.True(Banner && !Shows("button Up"));
+            Assert.True(Banner && !Play.Shows("button Up"));
             run.Run("wait 3");
-            Assert.True(Shows("button OK") && Shows("text OKLabel: OK"));
+            Assert.True(Play.Shows("button OK") && Play.Shows("text OKLabel: OK"));
             run.Run("toggle Check on", "click OK", "wait 0.2");
             Assert.Equal(1, PlayerPrefs.GetInt("key_hide_item_info_key"));
-            Assert.True(!Banner && Shows("button Up"));
+            Assert.True(!Banner && Play.Shows("button Up"));
 
             Data.Instance.Purchased = true;
             run.Run("click QuitToMain", "wait 0.5");
-            Assert.True(Shows("text YesLabel: YES (2)") && Shows("button Yes (locked)") && Shows("button No (locked)"));
-            Assert.True(!Banner && !Shows("button Up"));
+            Assert.True(Play.Shows("text YesLabel: YES (2)") && Play.Shows("button Yes (locked)") && Play.Shows("button No (locked)"));
+            Assert.True(!Banner && !Play.Shows("button Up"));
             run.Run("wait 2", "click No", "wait 0.2");
-            Assert.True(Shows("button Up") && Game.Instance.Turn == Turn.Explorer);
+            Assert.True(Play.Shows("button Up") && Game.Instance.Turn == Turn.Explorer);
             Assert.Empty(Engine.Exceptions);
         }
 
@@ -246,7 +245,7 @@ namespace Tests
         {
             var run = Play.MainMenu();
             run.Run("click QUIT", "wait 0.5");
-            Assert.True(Shows("text Bye: See you!") && !run.Done);
+            Assert.True(Play.Shows("text Bye: See you!") && !run.Done);
             run.Run("wait 1.2");
             Assert.True(run.Done && Application.isQuitting);
         }
@@ -257,8 +256,8 @@ namespace Tests
             var run = Play.Classic();
             run.Run("inspect \"Cell 18\" Explorer", "inspect \"Cell 10\" \"Explorer Start\"", "inspect \"Cell 20\" Group1/RedMum",
                 "inspect \"Cell 30\" Group2/Scorp", "inspect \"Cell 44\" Group3/RedScorp", "wait 0.1");
-            Assert.True(Shows("explorer row 2 col 2") && Shows("mummy red row 2 col 4"));
-            Assert.True(Shows("scorpion white row 3 col 6") && Shows("scorpion red row 5 col 4"));
+            Assert.True(Play.Shows("explorer row 2 col 2") && Play.Shows("mummy red row 2 col 4"));
+            Assert.True(Play.Shows("scorpion white row 3 col 6") && Play.Shows("scorpion red row 5 col 4"));
             Assert.Equal(new Vector2Int(2, 1), Game.Instance.Board.StartExplorerCoords);
 
             run.Run("set \"Cell 11\" _itemTypes Key", "set \"Cell 41\" _itemTypes GateTop", "inspect \"Cell 11\" FindGate",
@@ -287,7 +286,7 @@ namespace Tests
             var pad = UnityEngine.Object.FindObjectsOfType<DraggableUI>().Single().transform.position;
             Assert.True(pad.x == 100 && pad.y == 200);
             run.Run("click Right", "wait 2.5");
-            Assert.True(Shows("explorer row 1 col 2"));
+            Assert.True(Play.Shows("explorer row 1 col 2"));
             Assert.Empty(Engine.Exceptions);
         }
     }

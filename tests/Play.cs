@@ -1,6 +1,7 @@
 // Test helpers: a fresh game run through the host's own scenes on the simulated clock.
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Firebase.Database;
 using Host;
@@ -61,6 +62,9 @@ namespace Tests
         }
 
         public static string Look => Runner.Look();
+
+        /// <summary>True when look prints exactly this line.</summary>
+        public static bool Shows(string line) => Runner.Look().Split('\n').Contains(line);
 
         public static T Get<T>(object target, string field) => (T)Find(target.GetType(), field).GetValue(target);
 

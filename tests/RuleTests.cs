@@ -17,7 +17,6 @@ namespace Tests
         static Character Explorer => Game.Instance.Explorer;
         static Character Monster(int i) => Game.Instance.Mummies[i];
         static (int, int) At(Character c) => (c.Row, c.Col);
-        static bool Shows(string line) => Play.Look.Split('\n').Any(l => l.TrimEnd() == line);
 
         /// <summary>Calls a project method that answers through a task continuation, on the main thread, and returns its answer.</summary>
         static T OnMain<T>(Runner run, Action<Action<T>> call)
@@ -397,16 +396,16 @@ namespace Tests
             // the quit-to-main confirm counts down 2 seconds
             var run = Play.Classic(1, 1);
             run.Run("click QuitToMain", "wait 0.1");
-            Assert.True(Shows("text YesLabel: YES (2)") && Shows("text NoLabel: NO (2)"));
-            Assert.True(Shows("button Yes (locked)") && Shows("button No (locked)"));
+            Assert.True(Play.Shows("text YesLabel: YES (2)") && Play.Shows("text NoLabel: NO (2)"));
+            Assert.True(Play.Shows("button Yes (locked)") && Play.Shows("button No (locked)"));
             run.Run("click Yes", "wait 1");
-            Assert.True(Shows("text YesLabel: YES (1)"));
+            Assert.True(Play.Shows("text YesLabel: YES (1)"));
             Assert.True(Dialogs.Default.HasAnyDialog);
             run.Run("wait 1");
-            Assert.True(Shows("text YesLabel: YES") && Shows("button Yes") && Shows("button No"));
+            Assert.True(Play.Shows("text YesLabel: YES") && Play.Shows("button Yes") && Play.Shows("button No"));
             run.Run("click No", "wait 0.1");
             Assert.False(Dialogs.Default.HasAnyDialog);
-            Assert.True(Shows("button QuitToMain"));
+            Assert.True(Play.Shows("button QuitToMain"));
         }
     }
 }
