@@ -19,6 +19,7 @@ namespace Host
             }) { IsBackground = true }.Start();
 
             var runner = new Runner(true);
+            runner.Frame();
             while (!runner.Done)
             {
                 if (!runner.Busy && lines.TryTake(out var line)) runner.Exec(line);

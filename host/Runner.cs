@@ -173,8 +173,9 @@ namespace Host
             var s = new System.Text.StringBuilder();
             foreach (var t in UnityEngine.Object.FindObjectsOfType<TextMeshProUGUI>().Where(t => t.text != ""))
                 s.AppendLine("text " + t.name + ": " + t.text);
-            foreach (var i in UnityEngine.Object.FindObjectsOfType<Image>().Where(i => i.sprite != null))
-                s.AppendLine("image " + i.name + ": " + i.sprite.name);
+            foreach (var i in UnityEngine.Object.FindObjectsOfType<Image>().Where(i => i.sprite != null || i.fillAmount < 1 || i.color != Color.white))
+                s.AppendLine("image " + i.name + ":" + (i.sprite != null ? " " + i.sprite.name : "") + (i.fillAmount < 1 ? " fill " + i.fillAmount.ToString("0.##", CultureInfo.InvariantCulture) : "")
+                    + (i.color != Color.white ? " colour " + i.color : ""));
             foreach (var b in UnityEngine.Object.FindObjectsOfType<Button>())
                 s.AppendLine("button " + b.name + (Label(b) != "" ? " [" + Label(b) + "]" : "") + (b.interactable ? "" : " (locked)"));
             foreach (var sl in UnityEngine.Object.FindObjectsOfType<Slider>())

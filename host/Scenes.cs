@@ -138,6 +138,7 @@ namespace Host
                 "_parent", popups, "_loeaderBoardTemp", leaderboard);
             Set(layer, "_btnPlay", Button("Play", canvas, layer.OnPlayClick, "PLAY"));
             Button("Leaderboard", canvas, layer.OnTestLeaderClick, "LEADERBOARD");
+            Add<DebugLevel>(Go("DebugLevel"));
         }
 
         // ---- scene 1: game ----
@@ -199,7 +200,6 @@ namespace Host
             Button("Left", ctrl.transform, pad.OnLeft);
             Button("Right", ctrl.transform, pad.OnRight);
             Button("Center", ctrl.transform, pad.OnCenter);
-            Add<DebugLevel>(Go("DebugLevel"));
 
             Set(game, "_mainMenuLayer", mainLayer, "_gameMenuLayer", gameMenu, "_adventureLayer", advLayer,
                 "_floor", Go("Floor").AddComponent<SpriteRenderer>(), "_arrow", arrow.AddComponent<Arrow>(),
@@ -223,14 +223,23 @@ namespace Host
             });
             var explorerUI = Prefab("ExplorerUI", () => Graphic("ExplorerUI"));
             Set(dialogs,
-                "_dialogMessageRef", DialogPrefab<DialogMessage>("DialogMessage", (go, t, d) => Set(d, "_titleText", Text("Title", t),
-                    "_contentText", Text("Content", t), "_okButton", Button("OK", t), "_okText", Text("OKLabel", t))),
-                "_dialogConfirmRef", DialogPrefab<DialogConfirm>("DialogConfirm", (go, t, d) => Set(d, "_titleText", Text("Title", t),
-                    "_contentText", Text("Content", t), "_yesButton", Button("Yes", t), "_yesText", Text("YesLabel", t),
-                    "_noButton", Button("No", t), "_noText", Text("NoLabel", t))),
-                "_dialogConfirmCheckRef", DialogPrefab<DialogCheckConfirm>("DialogCheckConfirm", (go, t, d) => Set(d, "_titleText", Text("Title", t),
-                    "_contentText", Text("Content", t), "_checkToggle", Go("Check", t).AddComponent<Toggle>(), "_checkText", Text("CheckLabel", t),
-                    "_okButton", Button("OK", t), "_okText", Text("OKLabel", t))),
+                "_dialogMessageRef", DialogPrefab<DialogMessage>("DialogMessage", (go, t, d) =>
+                {
+                    var ok = Button("OK", t);
+                    Set(d, "_titleText", Text("Title", t), "_contentText", Text("Content", t), "_okButton", ok, "_okText", Text("OKLabel", ok.transform, "OK"));
+                }),
+                "_dialogConfirmRef", DialogPrefab<DialogConfirm>("DialogConfirm", (go, t, d) =>
+                {
+                    Button yes = Button("Yes", t), no = Button("No", t);
+                    Set(d, "_titleText", Text("Title", t), "_contentText", Text("Content", t), "_yesButton", yes, "_yesText", Text("YesLabel", yes.transform, "YES"),
+                        "_noButton", no, "_noText", Text("NoLabel", no.transform, "NO"));
+                }),
+                "_dialogConfirmCheckRef", DialogPrefab<DialogCheckConfirm>("DialogCheckConfirm", (go, t, d) =>
+                {
+                    var ok = Button("OK", t);
+                    Set(d, "_titleText", Text("Title", t), "_contentText", Text("Content", t), "_checkToggle", Go("Check", t).AddComponent<Toggle>(),
+                        "_checkText", Text("CheckLabel", t), "_okButton", ok, "_okText", Text("OKLabel", ok.transform, "OK"));
+                }),
                 "_dialogFindTreasureRef", DialogPrefab<DialogFindTreasure>("DialogFindTreasure", (go, t, d) => Set(d,
                     "_imgTreasure", Go("Treasure", t).AddComponent<Image>(), "_contentText", Text("Content", t),
                     "_closeButton", Button("Close", t, null, "CLOSE"))),

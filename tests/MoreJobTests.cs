@@ -62,7 +62,7 @@ namespace Tests
             Assert.True(Play.Shows("text Content: Let try by yourself!") && Play.Shows("explorer row 1 col 7"));
 
             run.Run("click OK", "wait 6", "click QuitToMain", "wait 0.5");
-            Assert.True(Play.Shows("button Yes (locked)"));
+            Assert.True(Play.Shows("button Yes [YES (2)] (locked)"));
             run.Run("wait 2", "click Yes", "wait 1");
             Assert.True(Play.Shows("button Menu0 [CLASSIC MODE]"));
             Assert.Empty(Engine.Exceptions);
@@ -135,7 +135,7 @@ namespace Tests
             Assert.True(Data.Instance.Purchased && PlayerPrefs.GetString("key_user").Contains("\"pur\":true"));
 
             run.Run("click OK", "click Options", "click ResetClassic", "wait 0.5");
-            Assert.True(Play.Shows("button Yes (locked)"));
+            Assert.True(Play.Shows("button Yes [YES (4)] (locked)"));
             run.Run("wait 4", "click Yes", "wait 1");
             Assert.True(Data.Instance.Classic_Chapter == 1 && Data.Instance.Classic_Stage == 1);
             Assert.True(Play.Shows("button Menu0 [CLASSIC MODE]"));
@@ -149,18 +149,18 @@ namespace Tests
             Data.Instance.Classic_Stage = 2;
             Game.Instance.UpdateData();
             run.Run("click CLASSIC MODE", "wait 5");
-            Assert.True(Play.Shows("text Title: BEWARE!") && Play.Shows("button OK (locked)"));
-            Assert.Contains("text OKLabel: OK (", Play.Look);
+            Assert.True(Play.Shows("text Title: BEWARE!"));
+            Assert.Matches(@"button OK \[OK \(\d\)\] \(locked\)", Play.Look);
             Assert.True(Banner && !Play.Shows("button Up"));
             run.Run("wait 3");
-            Assert.True(Play.Shows("button OK") && Play.Shows("text OKLabel: OK"));
+            Assert.True(Play.Shows("button OK [OK]") && Play.Shows("text OKLabel: OK"));
             run.Run("toggle Check on", "click OK", "wait 0.2");
             Assert.Equal(1, PlayerPrefs.GetInt("key_hide_item_info_key"));
             Assert.True(!Banner && Play.Shows("button Up"));
 
             Data.Instance.Purchased = true;
             run.Run("click QuitToMain", "wait 0.5");
-            Assert.True(Play.Shows("text YesLabel: YES (2)") && Play.Shows("button Yes (locked)") && Play.Shows("button No (locked)"));
+            Assert.True(Play.Shows("text YesLabel: YES (2)") && Play.Shows("button Yes [YES (2)] (locked)") && Play.Shows("button No [NO (2)] (locked)"));
             Assert.True(!Banner && !Play.Shows("button Up"));
             run.Run("wait 2", "click No", "wait 0.2");
             Assert.True(Play.Shows("button Up") && Game.Instance.Turn == Turn.Explorer);
@@ -268,13 +268,17 @@ namespace Tests
             run.Run("set \"Cell 9\" _itemTypes WallTop", "wait 0.1");
             Assert.True(!cell9.HasItem(ItemType.Trap) && cell9.GetItem<Trap>() == null && cell9.HasItem(ItemType.WallTop));
 
-            run.Run("set DebugLevel clsChapter 3", "set DebugLevel clsStage 4", "inspect DebugLevel \"Set Classic\"",
+            // progress is set in the loading scene, before the game reads it
+            run = Play.Start();
+            run.Run("wait 0.1", "set DebugLevel clsChapter 3", "set DebugLevel clsStage 4", "inspect DebugLevel \"Set Classic\"",
                 "set DebugLevel advChapter 5", "set DebugLevel advStage 7", "inspect DebugLevel \"Set Adventure\"");
             User saved = null;
             OnMainThread(() => FBDatabase.Instance.GetUser(Data.Instance.UserId, (ok, user) => saved = user));
             run.Run("wait 0.1");
             Assert.True(Data.Instance.Classic_Chapter == 3 && Data.Instance.Classic_Stage == 4 && saved.ClsChapter == 3);
             Assert.Equal(7, Data.Instance.Adventure_Scores[5]);
+            run.Run("wait 4", "click Play", "wait 2", "click CLASSIC MODE", "wait 6");
+            Assert.True(Play.Shows("text Pyramid: Pyramid 3") && Play.Shows("text Chamber: Chamber 4"));
             Assert.Empty(Engine.Exceptions);
         }
 

@@ -397,12 +397,12 @@ namespace Tests
             var run = Play.Classic(1, 1);
             run.Run("click QuitToMain", "wait 0.1");
             Assert.True(Play.Shows("text YesLabel: YES (2)") && Play.Shows("text NoLabel: NO (2)"));
-            Assert.True(Play.Shows("button Yes (locked)") && Play.Shows("button No (locked)"));
+            Assert.True(Play.Shows("button Yes [YES (2)] (locked)") && Play.Shows("button No [NO (2)] (locked)"));
             run.Run("click Yes", "wait 1");
             Assert.True(Play.Shows("text YesLabel: YES (1)"));
             Assert.True(Dialogs.Default.HasAnyDialog);
             run.Run("wait 1");
-            Assert.True(Play.Shows("text YesLabel: YES") && Play.Shows("button Yes") && Play.Shows("button No"));
+            Assert.True(Play.Shows("text YesLabel: YES") && Play.Shows("button Yes [YES]") && Play.Shows("button No [NO]"));
             run.Run("click No", "wait 0.1");
             Assert.False(Dialogs.Default.HasAnyDialog);
             Assert.True(Play.Shows("button QuitToMain"));

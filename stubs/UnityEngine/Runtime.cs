@@ -167,7 +167,12 @@ namespace UnityEngine
         public float volume { get; set; } = 1;
         public bool loop { get; set; }
         public bool playOnAwake { get; set; } = true;
-        public void Play() { _playing = true; _startedAt = Time.Now; }
+        public void Play()
+        {
+            _playing = true;
+            _startedAt = Time.Now;
+            Debug.Log("Audio: " + clip?.name + " plays at volume " + Math.Round(volume, 2));
+        }
         public void Stop() => _playing = false;
         float Elapsed => (float)(Time.Now - _startedAt);
         public bool isPlaying => _playing && clip != null && (loop || Elapsed < clip.length);
