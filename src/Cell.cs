@@ -150,9 +150,7 @@ public class Cell : MonoBehaviour
     [Button("Mum")]
     void SetMummy3()
     {
-        // Uses index 1, the same as the Group2 mummy buttons, while the Group3 scorpion buttons
-        // use index 2.
-        var character = Game.Instance.GetOrCreate_Mummy(1, false);
+        var character = Game.Instance.GetOrCreate_Mummy(2, false);
         if(character != null)
             Game.Instance.SetCharacterPosition(character, _row, _col);
     }
@@ -161,7 +159,7 @@ public class Cell : MonoBehaviour
     [Button("RedMum")]
     void SetMummy3Red()
     {
-        var character = Game.Instance.GetOrCreate_Mummy(1, true);
+        var character = Game.Instance.GetOrCreate_Mummy(2, true);
         if(character != null)
             Game.Instance.SetCharacterPosition(character, _row, _col);
     }

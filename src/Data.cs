@@ -78,6 +78,7 @@ public class Data : MonoBehaviour {
 			user = new User();
 		}
         _user.CopyFrom(user);
+        _user.Purchased = user.Purchased;
     }
 
 	private void LoadOldUser() {
@@ -430,10 +431,11 @@ public class Data : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// This replaces the whole user and writes it to PlayerPrefs together with its save time.
+	/// This replaces the whole user and writes it to PlayerPrefs together with its id and save time.
 	/// </summary>
 	public void CreateUser(string userId) {
 		_user = new User(userId);
+		PlayerPrefs.SetString(KEY_USER_ID, userId);
 		SaveUser();
 	}
 }

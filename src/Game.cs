@@ -568,6 +568,12 @@ public class Game : MonoBehaviour
         _mummies.Clear();
         _backWalls.Clear();
         _recordSteps.Clear();
+
+        if (_fullDark != null)
+        {
+            GameObject.Destroy(_fullDark.gameObject);
+        }
+        _darkness = false;
     }
 
     public Sprite GetAdventureTreasure(int adventureId)
@@ -620,8 +626,7 @@ public class Game : MonoBehaviour
         LoadLevel(_adventureChapter, _adventureStage, map, treasure);
         _fullDark.ResetDark();
 
-        // Only adventure chapter 4 plays in darkness. Once set, _darkness is never cleared in this
-        // class.
+        // Only adventure chapter 4 plays in darkness; Clear lights the next level again.
         if (_adventureChapter == 4)
         {
             _darkness = true;
@@ -706,12 +711,14 @@ public class Game : MonoBehaviour
         }
 
         // 作る
-        if (index >= 0 && index >= _mummies.Count)
+        if (index >= 0 && mummy == null)
         {
             var mummyGo = GameObject.Instantiate(_mummyRef);
             mummy = mummyGo.GetComponent<Character>();
             mummy.SetScale(_board.CellScale);
-            _mummies.Add(mummy);
+            mummy.Movement.SetMoveFinishedListener(OnMummyMoveFinished);
+            mummy.Movement.Speed = _speed;
+            _mummies.Insert(System.Math.Min(index, _mummies.Count), mummy);
         }
 
         if (mummy != null)
@@ -749,12 +756,14 @@ public class Game : MonoBehaviour
         }
 
         // 作る
-        if (index >= 0 && index >= _mummies.Count)
+        if (index >= 0 && scorpion == null)
         {
             var scorpionGo = GameObject.Instantiate(_scorpionRef);
             scorpion = scorpionGo.GetComponent<Character>();
             scorpion.SetScale(_board.CellScale);
-            _mummies.Add(scorpion);
+            scorpion.Movement.SetMoveFinishedListener(OnMummyMoveFinished);
+            scorpion.Movement.Speed = _speed;
+            _mummies.Insert(System.Math.Min(index, _mummies.Count), scorpion);
         }
 
         if (scorpion != null)
@@ -994,18 +1003,22 @@ public class Game : MonoBehaviour
 
     private void OnDarkOpened()
     {
+        var rising = _backWalls.Count;
         for (int i = 0; i < _backWalls.Count; i++)
         {
             var backWall = _backWalls[i];
             var mummy = backWall.Target;
 
-            // Every back wall's callback calls StartGame or ShowGuide, so with several monsters
-            // these run once per monster.
+            // StartGame or ShowGuide runs once, when the last monster has risen.
             backWall.MummyAppear(() =>
             {
                 mummy.SetActive(true);
 
                 GameObject.Destroy(backWall.gameObject);
+                if (--rising > 0)
+                {
+                    return;
+                }
 
                 if (Data.Guide_CanShow())
                 {

@@ -52,6 +52,7 @@ namespace Tests
             Db("users/U777777").SetRawJsonValueAsync("{\"cCh\":3,\"cSt\":7,\"cPo\":4000,\"_time\":99}");
             run.Run("wait 4");
             Assert.Equal("U777777", Data.Instance.UserId);
+            Assert.Equal("U777777", PlayerPrefs.GetString("key_user_id"));   // the next start keeps it
             Assert.Equal(3, Data.Instance.Classic_Chapter);
             Assert.Equal(4000, Data.Instance.Classic_TotalPoint);
         }
@@ -114,8 +115,9 @@ namespace Tests
             Assert.Equal(Turn.Explorer, Game.Instance.Turn);
             Assert.DoesNotContain("Guide", look);
             Assert.DoesNotContain("BEWARE", look);
-            Level(run, 1, 4);                                   // m02: the red mummy's own hint
+            Level(run, 1, 9);                                   // m09: two red mummies, their hint once
             Assert.Contains("The RED MUMMY moves differently", Play.Look);
+            Assert.Single(UnityEngine.Object.FindObjectsOfType<DialogCheckConfirm>());
         }
 
         [Fact]

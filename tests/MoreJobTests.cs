@@ -95,6 +95,7 @@ namespace Tests
 
             run.Run("click Next", "wait 6");
             Assert.True(Play.Shows("text Chamber: Chamber 15"));
+            Assert.Single(UnityEngine.Object.FindObjectsOfType<FullDark>());
             run.Moves("right", "up", "up", "up", "up", "up", "left");
             run.Run("wait 2");
             Assert.True(Play.Shows("button Claim [CLAIM]") && !Play.Shows("button Next [NEXT]"));
@@ -104,6 +105,8 @@ namespace Tests
             Assert.Contains("Pick the next one on the map.", Play.Look);
             run.Run("click Close", "wait 0.5");
             Assert.True(Play.Shows("image Treasure4: obelisk") && Play.Shows("button Chapter1"));
+            run.Run("click Chapter1", "wait 6");                // lit again
+            Assert.True(Play.Shows("text Chamber: Chamber 1") && !UnityEngine.Object.FindObjectsOfType<FullDark>().Any());
             Assert.Empty(Engine.Exceptions);
         }
 
@@ -194,7 +197,7 @@ namespace Tests
                 // Back on the first: the newer server copy wins and the old keys are not read again.
                 run = Play.Start(prefsFile: prefs, dbFile: db);
                 run.Run("wait 4");
-                Assert.True(Data.Instance.Classic_TotalPoint == 0 && Data.Instance.Classic_Chapter == 1);
+                Assert.True(Data.Instance.Classic_TotalPoint == 0 && Data.Instance.Classic_Chapter == 1 && Data.Instance.Purchased);
                 Assert.Equal(0.2f, SoundManager.Instance.Get_BGM_Volume_Raw());
                 Assert.Empty(Engine.Exceptions);
             }
@@ -254,11 +257,17 @@ namespace Tests
         public void InspectorToolsPlaceCharactersItemsAndProgress()
         {
             var run = Play.Classic();
-            run.Run("inspect \"Cell 18\" Explorer", "inspect \"Cell 10\" \"Explorer Start\"", "inspect \"Cell 20\" Group1/RedMum",
+            run.Run("inspect \"Cell 18\" Explorer", "inspect \"Cell 10\" \"Explorer Start\"", "inspect \"Cell 46\" Group1/RedMum",
                 "inspect \"Cell 30\" Group2/Scorp", "inspect \"Cell 44\" Group3/RedScorp", "wait 0.1");
-            Assert.True(Play.Shows("explorer row 2 col 2") && Play.Shows("mummy red row 2 col 4"));
+            Assert.True(Play.Shows("explorer row 2 col 2") && Play.Shows("mummy red row 5 col 6"));
             Assert.True(Play.Shows("scorpion white row 3 col 6") && Play.Shows("scorpion red row 5 col 4"));
             Assert.Equal(new Vector2Int(2, 1), Game.Instance.Board.StartExplorerCoords);
+            // a monster of the other kind is replaced in its place, Group3 being the third; made ones take their turns
+            run.Run("inspect \"Cell 54\" Group2/Mum", "inspect \"Cell 49\" Group3/Mum", "wait 0.1");
+            Assert.True(Play.Shows("mummy white row 6 col 6") && Play.Shows("mummy white row 6 col 1") && !Play.Look.Contains("scorpion"));
+            run.Moves("stand", "stand");
+            Assert.True(Play.Shows("mummy red row 2 col 5") && Play.Shows("mummy white row 6 col 2") && Play.Shows("mummy white row 3 col 2"));
+            Assert.Equal(Turn.Explorer, Game.Instance.Turn);
 
             run.Run("set \"Cell 11\" _itemTypes Key", "set \"Cell 41\" _itemTypes GateTop", "inspect \"Cell 11\" FindGate",
                 "set \"Cell 9\" _itemTypes WallTop|Trap", "wait 0.1");

@@ -107,7 +107,6 @@ namespace Tests
             run = Play.Classic(1, 5);
             var scorpion = Game.Instance.GetOrCreate_Scorpion(2, false);
             Game.Instance.SetCharacterPosition(scorpion, 6, 3);
-            Game.Instance.SetSpeed(Game.Instance.GetSpeed());
             run.Moves("up");
             // the scorpion stepped onto the stuck mummy: nothing happens
             Assert.Equal((6, 4), At(scorpion));
