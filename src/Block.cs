@@ -17,10 +17,11 @@ public class Block : MonoBehaviour
 		if (fall)
 		{
 			Vector3 distv = _target - transform.position;
-			// Moves toward the target at one unit per second and breaks once within 0.01 units.
+			// Moves toward the target at one unit per second, never past it, and breaks once within
+			// 0.01 units.
 			if (distv.magnitude > 0.01f)
 			{
-				transform.position += distv.normalized * Time.deltaTime;
+				transform.position += distv.normalized * Mathf.Min(Time.deltaTime, distv.magnitude);
 			}
 			else
 			{

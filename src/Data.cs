@@ -82,10 +82,11 @@ public class Data : MonoBehaviour {
     }
 
 	private void LoadOldUser() {
-		// This runs only while the stored client version is below Configs.CLIENT_VERSION. Load
-		// raises the stored version right afterwards, so the migration happens once.
+		// This runs only while the stored client version is below Configs.CLIENT_VERSION and no
+		// user record is stored yet. Load raises the stored version right afterwards, so the
+		// migration happens once, and a later version never replaces the record with old keys.
 		int clientVersion = PlayerPrefs.GetInt(KEY_CLIENT_VERSION, 0);
-		if (clientVersion >= Configs.CLIENT_VERSION) {
+		if (clientVersion >= Configs.CLIENT_VERSION || PlayerPrefs.HasKey(KEY_USER)) {
 			return;
 		}
 

@@ -91,11 +91,16 @@ public class GameMenuLayer : MonoBehaviour
     }
 
     /// <summary>
-    /// Spends one help charge, then replays the maze automatically at fast speed.
+    /// Spends one help charge, then replays the maze automatically at fast speed; with no charge
+    /// left (the button still shows until the next refresh) nothing happens.
     /// </summary>
     public void OnHelpClick()
     {
         int helpCount = _data.HelpCount;
+        if (helpCount <= 0)
+        {
+            return;
+        }
         helpCount--;
         _data.HelpCount = helpCount;
 
@@ -107,8 +112,13 @@ public class GameMenuLayer : MonoBehaviour
 
     public void OnVideoClick()
     {
-        // The countdown is read before the ad, and the callback writes back that value minus one.
+        // The countdown is read before the ad, and the callback writes back that value minus one;
+        // with none left nothing happens.
         int videoCount = _data.Video_Countdown;
+        if (videoCount <= 0)
+        {
+            return;
+        }
         
         Admob.Instance.ShowVideo(() =>
         {

@@ -46,6 +46,10 @@ namespace Tests
             Assert.True(Data.Instance.HelpCount == 1 && Play.Shows("button Help [1]"));
             Assert.True(Play.Shows("text Content: Let try by yourself!") && Play.Shows("explorer row 1 col 7"));
             run.Run("click OK", "wait 6");
+            // a second tap on the last charge before the button hides spends nothing
+            run.Run("click Help", "click Help", "wait 20");
+            Assert.Equal(0, Data.Instance.HelpCount);
+            run.Run("click OK", "wait 6");
 
             Data.Instance.HelpCount = 0;
             Data.Instance.Video_Countdown = 0;
@@ -57,8 +61,9 @@ namespace Tests
             Data.Instance.Video_Timestamp = DateTime.Now.AddSeconds(-Configs.HELP_VIDEO_INTERVAL - 60).ToBinary();
             run.Run("wait 1.1");
             Assert.True(Play.Shows("button Video") && Data.Instance.Video_Countdown == Configs.HELP_VIDEO_COUNTDOWN);
-            run.Run("click Video", "wait 20");
-            Assert.Equal(Configs.HELP_VIDEO_COUNTDOWN - 1, Data.Instance.Video_Countdown);
+            Data.Instance.Video_Countdown = 1;
+            run.Run("click Video", "click Video", "wait 20");
+            Assert.Equal(0, Data.Instance.Video_Countdown);
             Assert.True(Play.Shows("text Content: Let try by yourself!") && Play.Shows("explorer row 1 col 7"));
 
             run.Run("click OK", "wait 6", "click QuitToMain", "wait 0.5");
@@ -215,7 +220,10 @@ namespace Tests
             var bgm = Play.Get<AudioSource>(SoundManager.Instance, "_source_BGM");
             run.Run("wait 4.5");
             Assert.True(bgm.clip.name == "loading" && bgm.volume == 0.8f);
+            // the old track fades out before the new one starts and fades in
             run.Run("wait 0.8");
+            Assert.True(bgm.clip.name == "loading" && bgm.volume < 0.4f);
+            run.Run("wait 0.3");
             Assert.True(bgm.clip.name == "theme" && bgm.volume < 0.4f);
             run.Run("wait 1.5");
             Assert.Equal(0.8f, bgm.volume, 2);
@@ -240,6 +248,9 @@ namespace Tests
             Assert.Equal("0.55 0.60 0.55", Volumes());
             run.Run("wait 1.5");
             Assert.Equal("", Volumes());
+            SoundManager.Instance.SetMute(true);
+            SoundManager.SFX_Play(thud);
+            Assert.Equal("0.00", Volumes());
             Assert.Empty(Engine.Exceptions);
         }
 

@@ -272,6 +272,12 @@ namespace Tests
                 run.Run("wait 4");
                 Assert.Equal(1234, Data.Instance.Classic_TotalPoint);
                 Assert.Equal(new Dictionary<int, int> { { 3, 5 }, { 12, 14 } }, Data.Instance.Adventure_Scores);
+
+                // nor after a later version raises the client version, the old keys still there
+                run = Play.Start(null, prefs);
+                PlayerPrefs.SetInt("key_client_version", 1);
+                run.Run("wait 4");
+                Assert.Equal(1234, Data.Instance.Classic_TotalPoint);
             }
             finally
             {
@@ -387,6 +393,24 @@ namespace Tests
             Assert.Equal(ActionStatus.Failured, series.Status);
             Assert.Equal(ActionStage.Finish, series.Stage);
             Assert.False(started);
+
+            // and goes on after children that succeed without reporting progress
+            series = new SeriesAction(true).AddChild(new ActionDelay(0.1f)).AddChild(new ActionDelay(0.1f));
+            ActionManager.Instance.AddAction(series);
+            run.Run("wait 0.5");
+            Assert.Equal(ActionStatus.Succeed, series.Status);
+        }
+
+        [Fact]
+        public void AFallingBlockStopsOnItsTargetAndBreaks()
+        {
+            var run = Play.Start();
+            var go = new GameObject("Block");
+            var animator = go.AddComponent<Animator>();
+            go.AddComponent<Block>().Fall(new Vector3(0, -1.02f, 0));
+            run.Run("wait 2");
+            Assert.True(animator.GetBool("Break"));
+            Assert.Equal(-1.02f, go.transform.position.y, 2);
         }
 
         [Fact]

@@ -117,6 +117,7 @@ namespace UnityEngine
         public static int GetInt(string key, int defaultValue = 0) => Get(key, defaultValue);
         public static float GetFloat(string key, float defaultValue = 0) => Get(key, defaultValue);
         public static string GetString(string key, string defaultValue = "") => Get(key, defaultValue);
+        public static bool HasKey(string key) => Values.ContainsKey(key);
 
         internal static void Reset() => _values = null;
     }

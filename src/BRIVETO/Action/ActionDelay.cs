@@ -24,7 +24,7 @@ namespace BRIVETO.Action
         }
 
         /// <summary>
-        /// Adds frame time each update and finishes only once the total strictly exceeds
+        /// Adds frame time each update and finishes, all done, only once the total strictly exceeds
         /// _delayTime, so frames with zero deltaTime never finish it.
         /// </summary>
         protected override ActionStatus OnUpdate()
@@ -32,6 +32,7 @@ namespace BRIVETO.Action
             _tick += Time.deltaTime;
             if (_tick > _delayTime)
             {
+                _valueDone = _value;
                 Finish();
             }
             return _status;

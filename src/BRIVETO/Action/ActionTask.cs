@@ -129,7 +129,7 @@ namespace BRIVETO.Action
 
         /// <summary>
         /// The base returns the stored value unchanged, so ValueDone stays 0 unless a subclass
-        /// overrides this.
+        /// sets it or overrides this.
         /// </summary>
         protected virtual float OnCalcValueDone()
         {

@@ -276,7 +276,7 @@ namespace BRIVETO.Sound
                 if (_source_BGM.isPlaying)
                 { // 淡出,淡入
                     // Splits the time: with 2 s, the fade-out runs over 0-1 s and the fade-in
-                    // waits 1 s, then runs over 1-2 s.
+                    // waits 1 s, then switches the clip and runs over 1-2 s.
                     BGM_FadeOut(fadeDuration * 0.5f);
                     BGM_FadeIn(bgmClip, fadeDuration * 0.5f, fadeDuration * 0.5f);
                 }
@@ -355,18 +355,21 @@ namespace BRIVETO.Sound
 
         void BGM_FadeIn(AudioClip bgmClip, float delay, float duration)
         {
-            _source_BGM.clip = bgmClip;
-            _source_BGM.Play();
             float volume = BGM_Volume;
-            StartCoroutine(BGM_Fade(volume, delay, duration));
+            StartCoroutine(BGM_Fade(volume, delay, duration, bgmClip));
         }
 
-        IEnumerator BGM_Fade(float toVolume, float delay, float duration)
+        IEnumerator BGM_Fade(float toVolume, float delay, float duration, AudioClip bgmClip = null)
         {
             // Waits in scaled time, so a timeScale of 0 holds the fade.
             yield return new WaitForSeconds(delay);
+            if (bgmClip != null)
+            {
+                _source_BGM.clip = bgmClip;
+                _source_BGM.Play();
+            }
             float elapsed = 0;
-            // With a duration of 0 the loop never runs and the volume is left as it was.
+            // With a duration of 0 the loop never runs and the volume is set at once.
             while (elapsed < duration)
             {
                 float t = elapsed / duration;
@@ -378,6 +381,7 @@ namespace BRIVETO.Sound
                 elapsed += Time.deltaTime;
                 yield return null; // 進到下一個動畫 frame
             }
+            _source_BGM.volume = toVolume;
         }
 
         IEnumerator SFX_RemoveSource(AudioSourceData srcData)
@@ -443,12 +447,11 @@ namespace BRIVETO.Sound
             // 依音量階次調好音量, 預設只有 0, 1 兩階
             int levels = lstSource.Count;
             // The count already includes this source: with 0.5 and a step of 0.05 the first play
-            // gets 0.55, a second live copy 0.6, capped at 1. Mute zeroes only the base, so a
-            // muted play still gets count × step.
+            // gets 0.55, a second live copy 0.6, capped at 1, or at 0 while muted.
             float volume = SFX_Volume + (levels * SFX_Volume_Inc);
-            if (volume > MaxVolume_SFX)
+            if (volume > SFX_VolumeMax)
             {
-                volume = MaxVolume_SFX;
+                volume = SFX_VolumeMax;
             }
             if (volume < 0f)
             {
