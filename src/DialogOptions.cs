@@ -62,9 +62,9 @@ public class DialogOptions : Dialog
         // showing.
         CloseDialog();
         Dialogs.ShowConfirm("RESET", 
-            "Do you want to continue you last game? Your " +
-                                       "position was saved when you quit. " +
-                                       "If you do not continue now, that game will be lost.", 4, yes =>
+            "Do you want to reset Classic mode? Your " +
+                                       "pyramid, chamber, points and time " +
+                                       "will be lost.", 4, yes =>
                                        {
                                            if (yes)
                                            {

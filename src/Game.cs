@@ -232,8 +232,9 @@ public class Game : MonoBehaviour
             case Turn.Explorer:
                 {
                     // Auto replay issues one queued step each time the turn comes back to the
-                    // explorer. The Input methods then take it through the usual checks.
-                    if (_auto && _resultSteps.Count > 0)
+                    // explorer, and none while a dialog is open. The Input methods then take it
+                    // through the usual checks.
+                    if (_auto && _resultSteps.Count > 0 && !Dialogs.Default.HasAnyDialog)
                     {
                         var dir = _resultSteps[0];
                         _resultSteps.RemoveAt(0);
@@ -418,10 +419,11 @@ public class Game : MonoBehaviour
 
     public void InputStand()
     {
-        // Standing skips the border, wall and 0.05 s checks. It also records no undo step and
-        // hands the turn straight to the mummies.
+        // Standing skips the border, wall and 0.05 s checks. It records an undo step like a move
+        // and hands the turn straight to the mummies.
         if (_run && _turn == Turn.Explorer && !Dialogs.Default.HasAnyDialog)
         {
+            RecordingStep();
             _turn = Turn.ShowArrow;
             _arrow.ShowStand(_explorer.transform, () =>
             {
@@ -498,9 +500,12 @@ public class Game : MonoBehaviour
         _board.SetStartExplorer(row, col);
     }
 
-    public void SetSpeed(Speed speed)
+    public void SetSpeed(Speed speed, bool save = true)
     {
-        _data.Save_Speed(speed);
+        if (save)
+        {
+            _data.Save_Speed(speed);
+        }
 
         // Any Speed value not listed in the switch falls back to the normal speed.
         _speed = Define.SPEED_NORMAL;
@@ -635,6 +640,12 @@ public class Game : MonoBehaviour
 
     public void UndoMove()
     {
+        // Nothing is undone while a move is under way.
+        if (_turn != Turn.Explorer && _turn != Turn.Lose)
+        {
+            return;
+        }
+
         if (_recordSteps.Count > 0)
         {
             // One RecordStep holds the positions from before a single explorer input, both the
@@ -787,6 +798,9 @@ public class Game : MonoBehaviour
     {
         _run = false;
         _gameMenuLayer.ShowBattleTime(_run);
+        // A replay ends with its level, and the player's own speed comes back.
+        _auto = false;
+        SetSpeed(_data.Read_Speed());
         _onQuitToMain.Invoke();
     }
 
@@ -1075,8 +1089,9 @@ public class Game : MonoBehaviour
             }
             else
             {
-                // After an auto replay the score is not recorded. The maze is reset so the player
-                // must solve it themselves.
+                // After an auto replay the score is not recorded and the player's own speed comes
+                // back. The maze is reset so the player must solve it themselves.
+                SetSpeed(_data.Read_Speed());
                 Dialogs.ShowMessage("Mummy", "Let try by yourself!", 2, () =>
                 {
                     ResetMaze();
@@ -1272,7 +1287,12 @@ public class Game : MonoBehaviour
 
         data.Adventure_AddTime(_battleTime);
         Dialogs.ShowResultAdventure(_battleTime, foundTreasure);
-        data.SetAdventure_Score(_adventureChapter, _adventureStage);
+        // A replay of a finished chapter keeps its higher saved stage, and with it the treasure.
+        int savedStage;
+        if (!data.Adventure_Scores.TryGetValue(_adventureChapter, out savedStage) || _adventureStage > savedStage)
+        {
+            data.SetAdventure_Score(_adventureChapter, _adventureStage);
+        }
         FBDatabase.Instance.UpdateUser();
         _explorer.gameObject.SetActive(false);
     }

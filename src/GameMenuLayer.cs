@@ -91,8 +91,9 @@ public class GameMenuLayer : MonoBehaviour
     }
 
     /// <summary>
-    /// Spends one help charge, then replays the maze automatically at fast speed; with no charge
-    /// left (the button still shows until the next refresh) nothing happens.
+    /// Spends one help charge, then replays the maze automatically at fast speed (not saved as the
+    /// player's speed); with no charge left (the button still shows until the next refresh)
+    /// nothing happens.
     /// </summary>
     public void OnHelpClick()
     {
@@ -106,7 +107,7 @@ public class GameMenuLayer : MonoBehaviour
 
         _game.SetAuto();
         _game.ResetMaze();
-        _game.SetSpeed(Speed.Fast);
+        _game.SetSpeed(Speed.Fast, false);
         
     }
 
@@ -130,7 +131,7 @@ public class GameMenuLayer : MonoBehaviour
             
             _game.SetAuto();
             _game.ResetMaze();
-            _game.SetSpeed(Speed.Fast);
+            _game.SetSpeed(Speed.Fast, false);
         });
     }
 

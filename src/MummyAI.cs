@@ -75,6 +75,10 @@ public class MummyAI : CharacterAI
             if(mummy == _character || !mummy.Alive)
                 continue;
 
+            // A monster still leaving this cell in the same step is not on it.
+            if(mummy.Movement.HasAction && mummy.CharacterAI is MummyAI ai && ai._step == _step)
+                continue;
+
             if(mummy.Row == row && mummy.Col == col)
             {
                 // A mummy absorbs any enemy on its cell, but a scorpion absorbs only scorpions. A

@@ -42,7 +42,8 @@ namespace Tests
             run.Run("click Reset", "wait 6", "click Options");
             Assert.True(Play.Shows("explorer row 1 col 1") && Game.Instance.Turn == Turn.Explorer && Play.Shows("button Done [DONE]"));
 
-            run.Run("click Done", "click Help", "wait 20");
+            // the replay waits while a dialog is open
+            run.Run("click Done", "click Help", "wait 5", "click Options", "wait 3", "click Done", "wait 20");
             Assert.True(Data.Instance.HelpCount == 1 && Play.Shows("button Help [1]"));
             Assert.True(Play.Shows("text Content: Let try by yourself!") && Play.Shows("explorer row 1 col 7"));
             run.Run("click OK", "wait 6");
@@ -50,6 +51,7 @@ namespace Tests
             run.Run("click Help", "click Help", "wait 20");
             Assert.Equal(0, Data.Instance.HelpCount);
             run.Run("click OK", "wait 6");
+            Assert.True(Data.Instance.Read_Speed() == Speed.Normal && Game.Instance.Explorer.Movement.Speed == Define.SPEED_NORMAL);
 
             Data.Instance.HelpCount = 0;
             Data.Instance.Video_Countdown = 0;
@@ -66,10 +68,14 @@ namespace Tests
             Assert.Equal(0, Data.Instance.Video_Countdown);
             Assert.True(Play.Shows("text Content: Let try by yourself!") && Play.Shows("explorer row 1 col 7"));
 
-            run.Run("click OK", "wait 6", "click QuitToMain", "wait 0.5");
+            // quitting during a replay ends it: the next level waits for the player
+            Data.Instance.HelpCount = 1;
+            run.Run("click OK", "wait 6", "click Help", "wait 1", "click QuitToMain", "wait 0.5");
             Assert.True(Play.Shows("button Yes [YES (2)] (locked)"));
             run.Run("wait 2", "click Yes", "wait 1");
             Assert.True(Play.Shows("button Menu0 [CLASSIC MODE]"));
+            run.Run("click CLASSIC MODE", "wait 12");
+            Assert.True(Play.Shows("explorer row 1 col 1") && Game.Instance.Explorer.Movement.Speed == Define.SPEED_NORMAL);
             Assert.Empty(Engine.Exceptions);
         }
 
@@ -110,6 +116,11 @@ namespace Tests
             Assert.Contains("Pick the next one on the map.", Play.Look);
             run.Run("click Close", "wait 0.5");
             Assert.True(Play.Shows("image Treasure4: obelisk") && Play.Shows("button Chapter1"));
+            // a replay starts at chamber 1 and keeps the treasure
+            run.Run("click Chapter4", "wait 6", "click OK", "wait 0.5");    // past the red mummy hint
+            run.Moves("up", "up", "up", "up", "right", "up");
+            run.Run("wait 2", "click Return", "wait 0.5");
+            Assert.True(Play.Shows("image Treasure4: obelisk") && Data.Instance.Adventure_Scores[4] == 16);
             run.Run("click Chapter1", "wait 6");                // lit again
             Assert.True(Play.Shows("text Chamber: Chamber 1") && !UnityEngine.Object.FindObjectsOfType<FullDark>().Any());
             Assert.Empty(Engine.Exceptions);
@@ -143,7 +154,7 @@ namespace Tests
             Assert.True(Data.Instance.Purchased && PlayerPrefs.GetString("key_user").Contains("\"pur\":true"));
 
             run.Run("click OK", "click Options", "click ResetClassic", "wait 0.5");
-            Assert.True(Play.Shows("button Yes [YES (4)] (locked)"));
+            Assert.True(Play.Shows("button Yes [YES (4)] (locked)") && Play.Look.Contains("Do you want to reset Classic mode?"));
             run.Run("wait 4", "click Yes", "wait 1");
             Assert.True(Data.Instance.Classic_Chapter == 1 && Data.Instance.Classic_Stage == 1);
             Assert.True(Play.Shows("button Menu0 [CLASSIC MODE]"));

@@ -119,6 +119,12 @@ namespace Tests
             Assert.False(Monster(1).Alive);
             Assert.False(scorpion.Alive);
             Assert.Equal(Turn.Explorer, Game.Instance.Turn);
+
+            // m05 again: one mummy ends its step where the other has just left: both stay
+            run = Play.Classic(1, 5);
+            run.Moves("left");
+            Assert.True(Monster(0).Alive && Monster(1).Alive);
+            Assert.Equal(((6, 3), (5, 3)), (At(Monster(0)), At(Monster(1))));
         }
 
         [Fact]
@@ -200,6 +206,13 @@ namespace Tests
             run.Run("click Undo", "wait 0.5");
             Assert.Equal((1, 2), At(Explorer));
             Assert.True(gate.HasItem(ItemType.BitFence));
+
+            // m01: a stand is a turn of its own, and an undo while a turn is under way does nothing
+            run = Play.Classic(1, 1);
+            run.Moves("right");
+            run.Run("key stand", "wait 0.3", "click Undo", "wait 2.5", "click Undo", "wait 0.5");
+            Assert.Equal((1, 2), At(Explorer));
+            Assert.Equal((6, 4), At(Monster(0)));
         }
 
         [Fact]
