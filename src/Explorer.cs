@@ -11,7 +11,7 @@ public class Explorer : Character
     /// </summary>
     public override void CreateGraphic()
     {
-        _graphic = GameObject.Instantiate(_graphicRef, transform, false) as GameObject;
+        _graphic = GameObject.Instantiate(_graphicRef, transform, false);
         _animator = _graphic.GetComponent<Animator>();
         OnGraphicCreated();
     }

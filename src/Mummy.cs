@@ -34,12 +34,12 @@ public class Mummy : Character
     {
         if (_isRed)
         {
-            _graphic = GameObject.Instantiate(_graphicRedRef, transform, false) as GameObject;
+            _graphic = GameObject.Instantiate(_graphicRedRef, transform, false);
             _animator = _graphic.GetComponent<Animator>();
         }
         else
         {
-            _graphic = GameObject.Instantiate(_graphicWhiteRef, transform, false) as GameObject;
+            _graphic = GameObject.Instantiate(_graphicWhiteRef, transform, false);
             _animator = _graphic.GetComponent<Animator>();
         }
         OnGraphicCreated();
@@ -68,7 +68,7 @@ public class Mummy : Character
         {
             GameObject.Destroy(_graphic);
         }
-        _graphic = GameObject.Instantiate(_graphicRedRef, transform, false) as GameObject;
+        _graphic = GameObject.Instantiate(_graphicRedRef, transform, false);
         _animator = _graphic.GetComponent<Animator>();
         _isRed = true;
         OnGraphicCreated();
@@ -81,7 +81,7 @@ public class Mummy : Character
         {
             GameObject.Destroy(_graphic);
         }
-        _graphic = GameObject.Instantiate(_graphicWhiteRef, transform, false) as GameObject;
+        _graphic = GameObject.Instantiate(_graphicWhiteRef, transform, false);
         _animator = _graphic.GetComponent<Animator>();
         _isRed = false;
         OnGraphicCreated();

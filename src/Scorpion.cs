@@ -25,7 +25,7 @@ public class Scorpion : Character
     /// </summary>
     public override void CreateGraphic()
     {        
-        _graphic = GameObject.Instantiate(_graphicWhiteRef, transform, false) as GameObject;
+        _graphic = GameObject.Instantiate(_graphicWhiteRef, transform, false);
         _animator = _graphic.GetComponent<Animator>();
         _spriteRenderer = _graphic.GetComponent<SpriteRenderer>();
         
