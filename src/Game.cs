@@ -148,7 +148,7 @@ public class Game : MonoBehaviour
         SimpleGesture.On4AxisFlickSwipeUp(CallbackSwipeUp);
         SimpleGesture.On4AxisFlickSwipeDown(CallbackSwipeDown);
         SimpleGesture.On4AxisFlickSwipeLeft(CallbackSwipeLeft);
-        SimpleGesture.On4AxisFlickSwipeRight(CallbaclSwipeRight);
+        SimpleGesture.On4AxisFlickSwipeRight(CallbackSwipeRight);
         SimpleGesture.OnTap(CallbackTap);
     }
 
@@ -447,7 +447,7 @@ public class Game : MonoBehaviour
         InputDown();
     }
 
-    public void CallbaclSwipeRight()
+    public void CallbackSwipeRight()
     {
         InputRight();
     }
