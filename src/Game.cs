@@ -832,11 +832,9 @@ public class Game : MonoBehaviour
         _pyramidLevel.SetTreasure(treasure);
         _pyramidLevel.SetGameMode(_gameMode);
 
-        // The StartExplorerCoords value goes to the LoadExplorer parameter named startCoords, and
-        // InitExplorerCoords goes to the one named explorerCoords. The explorer is placed at the
-        // second and walks to the first.
-        var explorerCoords = _board.StartExplorerCoords;
-        var startCoords = _board.InitExplorerCoords;
+        // The explorer is placed at the start and walks to his first cell.
+        var startCoords = _board.StartExplorerCoords;
+        var explorerCoords = _board.InitExplorerCoords;
         var mummiesCoords = _board.InitMummyCoords;
         var resultDirs = _board.ResultDirs;
         var rows = _board.Rows;
@@ -847,7 +845,7 @@ public class Game : MonoBehaviour
 
 
         // load
-        LoadExplorer(startCoords, explorerCoords, cellScale);
+        LoadExplorer(explorerCoords, startCoords, cellScale);
         LoadMummy(mummiesCoords, cellScale);
 
         // The board's row count includes the two border rows, so 8, 10 and 12 choose the 6, 8 and
