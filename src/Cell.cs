@@ -251,9 +251,9 @@ public class Cell : MonoBehaviour
 	/// </summary>
 	public void SetCellSize(Vector2 cellSize, float cellScale)
 	{
-		var col = GetComponent<BoxCollider2D>();
-		col.size = cellSize;
-		col.offset = cellSize * 0.5f;
+		var boxCollider = GetComponent<BoxCollider2D>();
+		boxCollider.size = cellSize;
+		boxCollider.offset = cellSize * 0.5f;
 		_cellScale = cellScale;
 		_cellSize = cellSize;
 	}

@@ -100,10 +100,10 @@ public class PlayerManager : MonoBehaviour
 				else
 				{
 					// 有這個 user, 比較 timestamp
-					bool newLocal = _data.IsNewServerUserData(user.Timestamp);
+					bool newServer = _data.IsNewServerUserData(user.Timestamp);
 					// True means the server copy overwrites local data; otherwise local data is
 					// pushed up.
-					if (newLocal)
+					if (newServer)
 					{
 						_data.User.CopyFrom(user);
 					}
