@@ -116,8 +116,7 @@ public class Board : MonoBehaviour
 		if (row >= 0 && row < _rows && col >= 0 && col < _cols)
 		{
 			int index = row * _cols + col;
-			Cell cell = _cells[index];
-			return cell;
+			return _cells[index];
 		}
 		return null;
 	}
@@ -157,9 +156,7 @@ public class Board : MonoBehaviour
 			return false;
 		}
 
-		int index = row * _cols + col;
 		int index2 = row * _cols + (col - 1);
-		int types = _cells[index].Types;
 		int types2 = _cells[index2].Types;
 
 		bool canPass = true;
@@ -175,9 +172,7 @@ public class Board : MonoBehaviour
 		}
 
 		int index = row * _cols + col;
-		int index2 = (row + 1) * _cols + col;
 		int types = _cells[index].Types;
-		int types2 = _cells[index2].Types;
 
 		bool canPass = true;
 		canPass &= (types & (int)ItemType.WallTop) == 0;
@@ -192,9 +187,7 @@ public class Board : MonoBehaviour
 			return false;
 		}
 
-		int index = row * _cols + col;
 		int index2 = (row - 1) * _cols + col;
-		int types = _cells[index].Types;
 		int types2 = _cells[index2].Types;
 
 		bool canPass = true;

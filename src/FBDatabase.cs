@@ -113,7 +113,7 @@ public class FBDatabase : MonoBehaviour {
                 return result;
             }
 
-            return result = TryAddLeaderScore(leader, ref mutableData, ref lst);
+            return TryAddLeaderScore(leader, ref mutableData, ref lst);
         });
     }
 
@@ -173,9 +173,7 @@ public class FBDatabase : MonoBehaviour {
             DataSnapshot dataSnapshot = (task.IsFaulted || task.IsCanceled) ? null : task.Result;
             if (task.IsCompleted && dataSnapshot != null) {
                 foreach(DataSnapshot snapshot in dataSnapshot.Children) {
-                    string sid = snapshot.Key;
-                    object objVal = snapshot.Value;
-                    Leader leader = new Leader((Dictionary<string, object>)objVal);
+                    Leader leader = new Leader((Dictionary<string, object>)snapshot.Value);
                     list.Add(leader);
                 }
                 // Sorted by score, highest first, so Order starts at 1 for the top score.

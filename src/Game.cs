@@ -477,8 +477,7 @@ public class Game : MonoBehaviour
 
     public Vector3 GetPosition(int row, int col)
     {
-        var pos = _board.GetCellCenter(row, col);
-        return pos;
+        return _board.GetCellCenter(row, col);
     }
 
     public Vector3 SetCharacterPosition(Character character, int row, int col)
@@ -583,10 +582,7 @@ public class Game : MonoBehaviour
 
     public Sprite GetAdventureTreasure(int adventureId)
     {
-        ChaptersAsset.ChapterAsset chapter = _adventureAsset.GetChapter(adventureId);
-        var treasure = chapter.Treasure;
-
-        return treasure;
+        return _adventureAsset.GetChapter(adventureId).Treasure;
     }
 
     public void LoadClassicLevel()
@@ -625,10 +621,9 @@ public class Game : MonoBehaviour
 
         var chapter = _adventureAsset.GetChapter(_adventureChapter);
         var map = chapter.GetMap(_adventureStage);
-        var treasure = chapter.Treasure;
-        _treasure = treasure;
+        _treasure = chapter.Treasure;
 
-        LoadLevel(_adventureChapter, _adventureStage, map, treasure);
+        LoadLevel(_adventureChapter, _adventureStage, map, _treasure);
         _fullDark.ResetDark();
 
         // Only adventure chapter 4 plays in darkness; Clear lights the next level again.

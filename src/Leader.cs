@@ -81,13 +81,12 @@ public class Leader
 
 	public Dictionary<string, object> ToDict()
 	{
-		Dictionary<string, object> result = new Dictionary<string, object>()
+		return new Dictionary<string, object>()
 		{
 			{ "uid", _userId },
 			{ "scr", Score },
 			{ "nam", _name },
 		};
-		return result;
 	}
 
 	public static int GetScore(Dictionary<string, object> dict)
@@ -97,7 +96,6 @@ public class Leader
 			// A null dictionary counts as score 0, but a missing "scr" key still throws.
 			return 0;
 		}
-		int result = Convert.ToInt32(dict["scr"]);
-		return result;
+		return Convert.ToInt32(dict["scr"]);
 	}
 }

@@ -87,8 +87,7 @@ public class User
 		// 先存 AdvScores
 		string objs = string.Empty;
 		// Flattened to "key:value" pairs, e.g. {1: 300, 2: 150} becomes "1:300,2:150".
-		var dict = AdvScores;
-		foreach (var data in dict)
+		foreach (var data in AdvScores)
 		{
 			int key = data.Key;
 			int val = data.Value;

@@ -345,18 +345,16 @@ namespace BRIVETO.Sound
         // -------------------------------
         void BGM_FadeOut(float duration)
         {
-            float volume = 0f;
             if (_source_BGM.clip == null)
             {
                 return;
             }
-            StartCoroutine(BGM_Fade(0f, volume, duration));
+            StartCoroutine(BGM_Fade(0f, 0f, duration));
         }
 
         void BGM_FadeIn(AudioClip bgmClip, float delay, float duration)
         {
-            float volume = BGM_Volume;
-            StartCoroutine(BGM_Fade(volume, delay, duration, bgmClip));
+            StartCoroutine(BGM_Fade(BGM_Volume, delay, duration, bgmClip));
         }
 
         IEnumerator BGM_Fade(float toVolume, float delay, float duration, AudioClip bgmClip = null)
