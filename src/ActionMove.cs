@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// One grid step. Each subclass fixes its direction and a trigger index, numbered 0 to 3 clockwise
-/// from Up.
+/// One grid step. Each subclass fixes its direction and the matching trigger index for the
+/// Animator.
 /// </summary>
 public class ActionMove : BaseAction
 {
@@ -33,7 +33,7 @@ public class MoveUp : ActionMove
     public MoveUp()
     {
         _direction = Direction.Up;
-		_trigger = 0;
+		_trigger = (int)Direction.Up;
     }
 }
 
@@ -42,7 +42,7 @@ public class MoveRight : ActionMove
     public MoveRight()
     {
         _direction = Direction.Right;
-		_trigger = 1;
+		_trigger = (int)Direction.Right;
     }
 }
 
@@ -51,7 +51,7 @@ public class MoveDown : ActionMove
     public MoveDown()
     {
         _direction = Direction.Down;
-		_trigger = 2;
+		_trigger = (int)Direction.Down;
     }
 }
 
@@ -60,6 +60,6 @@ public class MoveLeft : ActionMove
     public MoveLeft()
     {
         _direction = Direction.Left;
-		_trigger = 3;
+		_trigger = (int)Direction.Left;
     }
 }

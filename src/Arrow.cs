@@ -28,35 +28,35 @@ public class Arrow : MonoBehaviour
 	public void ShowLeft(Transform target, Action onHided)
 	{
 		GameUtils.SetPositionIgnoreZ(transform, target.position);
-		// Direction values used here: 0 up, 1 right, 2 down, 3 left, -1 standing.
-		_animator.SetInteger("Direction", 3);
+		_animator.SetInteger("Direction", (int)Direction.Left);
 		_animator.SetTrigger("Show");
 		_onHided = onHided;
 	}
 	public void ShowRight(Transform target, Action onHided)
 	{
 		GameUtils.SetPositionIgnoreZ(transform, target.position);
-		_animator.SetInteger("Direction", 1);
+		_animator.SetInteger("Direction", (int)Direction.Right);
 		_animator.SetTrigger("Show");
 		_onHided = onHided;
 	}
 	public void ShowUp(Transform target, Action onHided)
 	{
 		GameUtils.SetPositionIgnoreZ(transform, target.position);
-		_animator.SetInteger("Direction", 0);
+		_animator.SetInteger("Direction", (int)Direction.Up);
 		_animator.SetTrigger("Show");
 		_onHided = onHided;
 	}
 	public void ShowDown(Transform target, Action onHided)
 	{
 		GameUtils.SetPositionIgnoreZ(transform, target.position);
-		_animator.SetInteger("Direction", 2);
+		_animator.SetInteger("Direction", (int)Direction.Down);
 		_animator.SetTrigger("Show");
 		_onHided = onHided;
 	}
 	public void ShowStand(Transform target, Action onHided)
 	{
 		GameUtils.SetPositionIgnoreZ(transform, target.position);
+		// The animator takes -1 for standing.
 		_animator.SetInteger("Direction", -1);
 		_animator.SetTrigger("Show");
 		_onHided = onHided;

@@ -354,8 +354,7 @@ public class Data : MonoBehaviour {
 	}
 
 	public Speed Read_Speed() {
-		// With nothing stored this returns Speed value 1.
-		return (Speed)PlayerPrefs.GetInt(KEY_SPEED, 1);
+		return (Speed)PlayerPrefs.GetInt(KEY_SPEED, (int)Speed.Normal);
 	}
 
 	public void Set_DPad(bool active) {

@@ -9,13 +9,11 @@ public class GameUtils
     }
 
     /// <summary>
-    /// Whole seconds from DateTime.Now ticks (10,000,000 per second), in local time and not Unix
-    /// time.
+    /// Whole seconds from DateTime.Now ticks, in local time and not Unix time.
     /// </summary>
     public static long TimeStamp()
     {
-        long timestamp = DateTime.Now.Ticks / 10000000;
-        return timestamp;
+        return DateTime.Now.Ticks / TimeSpan.TicksPerSecond;
     }
 
     /// <summary>

@@ -71,26 +71,25 @@ public class WalkThrough : MonoBehaviour {
 	}
 
 	public void Move() {
-		// Direction codes sent to the Animator are 0 up (+y), 1 right (+x), 2 down (-y) and 3 left
-		// (-x). Equal x and y offsets pick vertical, and a zero offset keeps 3.
-		int direction = 3;
+		// Equal x and y offsets pick vertical, and a zero offset keeps Left.
+		Direction direction = Direction.Left;
 		Vector3 diff = _target - transform.position;
 		if (Mathf.Abs(diff.x) > Mathf.Abs(diff.y)) {
 			if (diff.x > 0) {
-				direction = 1;
+				direction = Direction.Right;
 			} else if (diff.x < 0) {
-				direction = 3;
+				direction = Direction.Left;
 			}
 		} else {
 			if (diff.y > 0) {
-				direction = 0;
+				direction = Direction.Up;
 			} else if (diff.y < 0) {
-				direction = 2;
+				direction = Direction.Down;
 			}
 		}
 
 		_character.Animator.SetFloat("Speed", 1);
-		_character.Animator.SetInteger("Direction", direction);
+		_character.Animator.SetInteger("Direction", (int)direction);
 		_character.Animator.SetTrigger("Move");
 
 		// Target must be set before Move is called, because Update steers toward it every frame.
