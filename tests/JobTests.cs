@@ -1,4 +1,4 @@
-// One test a job (design "Jobs that must work", 1 to 9), each played from the host as a player would.
+// One test a job, each played from the host as a player would.
 using System;
 using System.IO;
 using System.Linq;

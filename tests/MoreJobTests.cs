@@ -1,4 +1,4 @@
-// One test per job 10-18 of the design, played through the host's scenes on the simulated clock.
+// One test a job, played through the host's scenes on the simulated clock.
 using System;
 using System.IO;
 using System.Linq;
