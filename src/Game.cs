@@ -795,7 +795,7 @@ public class Game : MonoBehaviour
         _gameMenuLayer.ShowBattleTime(_run);
         // A replay ends with its level, and the player's own speed comes back.
         _auto = false;
-        SetSpeed(_data.Read_Speed());
+        SetSpeed(_data.Read_Speed(), false);
         _onQuitToMain.Invoke();
     }
 
@@ -1084,7 +1084,7 @@ public class Game : MonoBehaviour
             {
                 // After an auto replay the score is not recorded and the player's own speed comes
                 // back. The maze is reset so the player must solve it themselves.
-                SetSpeed(_data.Read_Speed());
+                SetSpeed(_data.Read_Speed(), false);
                 Dialogs.ShowMessage("Mummy", "Let try by yourself!", 2, () =>
                 {
                     ResetMaze();
